@@ -1,0 +1,33 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+
+public class LoadFromFileExample : MonoBehaviour {
+    
+    // Update is called once per frame
+    void Update () {
+        
+	}
+    IEnumerator Start()
+    {
+        string path = "AssetBundles/cubewall.unity3d";
+        string uri = "http://assets.example/AssetBundles/cubewall.unity3d";
+        UnityWebRequest request = UnityWebRequest.GetAssetBundle(uri);
+        yield return request.Send();
+
+        AssetBundle ab = (request.downloadHandler as DownloadHandlerAssetBundle).assetBundle;
+        GameObject wallPrefab = ab.LoadAsset<GameObject>("CubeWall");
+        Instantiate(wallPrefab);
+        AssetBundle manifestAB = AssetBundle.LoadFromFile("AssetBundles/AssetBundles");
+        AssetBundleManifest manifest=manifestAB.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
+
+        string[] strs = manifest.GetAllDependencies("cubewall.unity3d");
+        foreach (string str in strs)
+        {
+            print(str);
+            AssetBundle ab1 = AssetBundle.LoadFromFile("AssetBundles/"+str);
+        }
+    }
+}
