@@ -56,7 +56,7 @@ public class GameManager : Singleton<GameManager> {
 		// stored progress back unchanged.
 		if(obj.LevelId == CurrentLevelData.LevelID)
 		{
-			if(CurrentLevelData.State == BlockState.Block)
+			if(CurrentLevelData.State == BlockState.Rule)
 			{
 				obj.BPass = true;
 				if(obj.APass)
@@ -95,6 +95,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	public void StartGameHandle(){
+		PlacedNmber = 0;
 		this.StartGameEvent(this.CurrentLevelData);
 	}
 

@@ -26,7 +26,7 @@ public class GameStart : MonoBehaviour
 
     private string[] AssetBundleName = { "icons.unity3d", "prefabs.unity3d", "maps.unity3d", "audios.unity3d", "data.unity3d", "effects.unity3d", "numbers.unity3d", "version.txt" };
     private WWW www;//更新的www
-    private string IP = "203.0.113.11";
+    public string IP = "203.0.113.11";
     private int index;//文件压缩包索引
     private UIDownload load;
     private bool IsUpdate;//是否解压完

@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 
 public class LoadFromFileExample : MonoBehaviour {
-    
+    public string uri = "http://assets.example/AssetBundles/cubewall.unity3d";
+
     // Update is called once per frame
     void Update () {
         
@@ -13,7 +14,6 @@ public class LoadFromFileExample : MonoBehaviour {
     IEnumerator Start()
     {
         string path = "AssetBundles/cubewall.unity3d";
-        string uri = "http://assets.example/AssetBundles/cubewall.unity3d";
         UnityWebRequest request = UnityWebRequest.GetAssetBundle(uri);
         yield return request.Send();
 

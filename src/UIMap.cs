@@ -30,7 +30,7 @@ public class UIMap : MonoBehaviour
     {
         MapPath = data.MapPath;
         transform.Find("ImgRefMap").gameObject.SetActive(false);
-        if (data.State == BlockState.Lock)
+        if (data.State == BlockState.Rule)
         {
             SetRefMap(data);
         }

@@ -19,7 +19,7 @@ public class UIPay : Singleton<UIPay>
     {
         set
         {
-
+            transform.Find("PayText").GetComponent<Text>().text = value;
         }
     }
 

@@ -1,0 +1,91 @@
+// Stand-in for Unity's build of the app and for the resource server's folder: each bundle is a zip of
+// its folder under assets/, gzipped into the app's streaming assets; version.txt lists "name,md5".
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+public static class AppBuilder
+{
+    public static readonly string[] Bundles = { "icons", "prefabs", "maps", "audios", "data", "effects", "numbers" };
+
+    /// <summary>The app package (a folder with assets/ inside) built from the assets folder.</summary>
+    public static void BuildApp(string assetsDir, string appDir)
+    {
+        string streaming = Path.Combine(appDir, "assets");
+        Directory.CreateDirectory(streaming);
+        var version = new StringBuilder();
+        foreach (string bundle in Bundles)
+        {
+            string name = bundle + ".unity3d";
+            byte[] data = Zip(Path.Combine(assetsDir, bundle));
+            File.WriteAllBytes(Path.Combine(streaming, name), data);
+            File.WriteAllBytes(Path.Combine(streaming, name + ".gzip"), GZip(data));
+            version.Append(name).Append(',').Append(Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant()).Append('\n');
+        }
+        File.WriteAllBytes(Path.Combine(streaming, "version.txt.gzip"), GZip(Encoding.UTF8.GetBytes(version.ToString())));
+        File.WriteAllText(Path.Combine(streaming, "version.txt"), version.ToString());
+    }
+
+    /// <summary>The folder the resource server serves: PinTu/Android (version.txt and the .gzip bundles)
+    /// beside the static files of assets/server.</summary>
+    public static void BuildServer(string assetsDir, string serverDir)
+    {
+        string app = Path.Combine(serverDir, "app");
+        BuildApp(assetsDir, app);
+        string android = Path.Combine(serverDir, "PinTu", "Android");
+        Directory.CreateDirectory(android);
+        foreach (string file in Directory.GetFiles(Path.Combine(app, "assets")).Where(f => f.EndsWith(".unity3d.gzip")))
+        {
+            File.Copy(file, Path.Combine(android, Path.GetFileName(file)), true);
+        }
+        File.Copy(Path.Combine(app, "assets", "version.txt"), Path.Combine(android, "version.txt"), true);
+        Directory.Delete(app, true);
+        Copy(Path.Combine(assetsDir, "server"), serverDir);
+    }
+
+    /// <summary>A zip of the folder's files, the same bytes for the same files.</summary>
+    public static byte[] Zip(string folder)
+    {
+        var stream = new MemoryStream();
+        using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+        {
+            foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                ZipArchiveEntry entry = zip.CreateEntry(Path.GetRelativePath(folder, file).Replace('\\', '/'));
+                entry.LastWriteTime = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
+                using (Stream to = entry.Open())
+                {
+                    to.Write(File.ReadAllBytes(file));
+                }
+            }
+        }
+        return stream.ToArray();
+    }
+
+    public static byte[] GZip(byte[] data)
+    {
+        var stream = new MemoryStream();
+        using (var gzip = new GZipStream(stream, CompressionLevel.Optimal, true))
+        {
+            gzip.Write(data);
+        }
+        return stream.ToArray();
+    }
+
+    private static void Copy(string from, string to)
+    {
+        if (!Directory.Exists(from))
+        {
+            return;
+        }
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(to, Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target, true);
+        }
+    }
+}
