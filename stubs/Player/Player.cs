@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -61,6 +62,7 @@ public sealed class Player : IDisposable
     /// <summary>Builds the app and the server folder, starts the server, lays out the scene and runs its first frame.</summary>
     public void Start()
     {
+        ThreadPool.SetMinThreads(16, 16);
         AssetsDir = Path.GetFullPath(AssetsDir ?? FindAssets());
         buildDir = Path.Combine(Path.GetTempPath(), "pintu-player-" + Guid.NewGuid().ToString("N"));
         AppBuilder.BuildApp(AssetsDir, AppDir);

@@ -48,7 +48,7 @@ namespace UnityEngine
         /// <summary>One frame: Start and Update, coroutines, invokes, tweens, then the destroys that are due.</summary>
         public static void Frame()
         {
-            if (background > 0)
+            for (int waited = 0; background > 0 && waited < 20; waited++)
             {
                 Thread.Sleep(1);
             }

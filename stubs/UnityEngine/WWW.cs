@@ -105,7 +105,14 @@ namespace UnityEngine
         {
             FileName = Path.GetFileName((url ?? "").Split('?')[0]);
             EngineHost.BeginBackground();
-            Task.Run(() => Run(url));
+            if (url != null && url.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+            {
+                Task.Run(() => Run(url));
+            }
+            else
+            {
+                Run(url).GetAwaiter().GetResult();
+            }
         }
 
         internal bool isDone
