@@ -44,6 +44,20 @@ public static class AppBuilder
         File.Copy(Path.Combine(app, "assets", "version.txt"), Path.Combine(android, "version.txt"), true);
         Directory.Delete(app, true);
         Copy(Path.Combine(assetsDir, "server"), serverDir);
+        BuildAssetBundles(assetsDir, Path.Combine(serverDir, "AssetBundles"));
+    }
+
+    /// <summary>Unity's AssetBundles output: each folder of assets/AssetBundles zipped to name.unity3d, the manifest
+    /// bundle (folder AssetBundles) named after the output folder without an extension, as Unity names it.</summary>
+    public static void BuildAssetBundles(string assetsDir, string outDir)
+    {
+        string from = Path.Combine(assetsDir, "AssetBundles");
+        Directory.CreateDirectory(outDir);
+        foreach (string folder in Directory.Exists(from) ? Directory.GetDirectories(from) : new string[0])
+        {
+            string name = Path.GetFileName(folder);
+            File.WriteAllBytes(Path.Combine(outDir, name == "AssetBundles" ? name : name + ".unity3d"), Zip(folder));
+        }
     }
 
     /// <summary>A zip of the folder's files, the same bytes for the same files.</summary>

@@ -24,6 +24,7 @@ public sealed class Player : IDisposable
 
     private string buildDir;
     private FileServer server;
+    private string startDir;
 
     public string ServerUrl { get { return "127.0.0.1:" + server.Port; } }
     public string AppDir { get { return Path.Combine(buildDir, "app"); } }
@@ -122,9 +123,29 @@ public sealed class Player : IDisposable
             case "AsyncTest":
                 new GameObject("AsyncTest").AddComponent<AsyncTest>();
                 break;
+            case "Test":
+                var test = new GameObject("Test").AddComponent<Test>();
+                test.txt = Child(canvas, "Text").AddComponent<Text>();
+                test.img = Child(canvas, "Image").AddComponent<Image>();
+                break;
+            case "LoadFromFileExample":
+                // LoadFromFile("AssetBundles/...") reads relative to where the player runs: the build folder
+                AppBuilder.BuildAssetBundles(AssetsDir, Path.Combine(buildDir, "AssetBundles"));
+                startDir = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(buildDir);
+                new GameObject("LoadFromFileExample").AddComponent<LoadFromFileExample>().uri = "http://" + ServerUrl + "/AssetBundles/cubewall.unity3d";
+                break;
             default:
                 throw new ArgumentException("unknown scene " + Scene);
         }
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        var child = new GameObject(name);
+        child.AddComponent<RectTransform>();
+        child.transform.SetParent(parent.transform, false);
+        return child;
     }
 
     /// <summary>Runs one typed command; returns what it prints besides the log lines.</summary>
@@ -236,6 +257,10 @@ public sealed class Player : IDisposable
         EngineHost.Reset();
         EngineHost.LogSink = Console.WriteLine;
         server?.Dispose();
+        if (startDir != null)
+        {
+            Directory.SetCurrentDirectory(startDir);
+        }
         if (buildDir != null && Directory.Exists(buildDir))
         {
             Directory.Delete(buildDir, true);

@@ -72,7 +72,7 @@ namespace UnityEngine
         /// <summary>Moves this transform to the end of parent's children (or of the scene roots) without touching positions.</summary>
         internal void SetParentRaw(Transform parent)
         {
-            SiblingList().Remove(this);
+            SiblingList().Remove(m_Parent != null ? (object)this : gameObject);
             m_Parent = parent;
             if (parent != null)
             {
