@@ -1,8 +1,5 @@
-// Stand-in for Unity's UnityEngine.Events: the UnityAction delegate and UnityEvent, the event a
-// Button's onClick is. Listeners added from code are runtime state, so a copy made by Instantiate
-// starts with none, as in Unity.
+// Stands in for Unity's UnityEngine.Events: UnityAction and UnityEvent.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
@@ -11,29 +8,12 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
+        // Listeners added from code are runtime state: Instantiate does not copy them.
         [NonSerialized]
-        private List<UnityAction> m_Listeners;
+        private UnityAction m_Calls;
 
-        public void AddListener(UnityAction call)
-        {
-            if (m_Listeners == null)
-            {
-                m_Listeners = new List<UnityAction>();
-            }
-            m_Listeners.Add(call);
-        }
+        public void AddListener(UnityAction call) => m_Calls += call;
 
-        /// <summary>Calls the listeners in the order they were added; one added meanwhile waits for the next Invoke.</summary>
-        public void Invoke()
-        {
-            if (m_Listeners == null)
-            {
-                return;
-            }
-            foreach (UnityAction call in m_Listeners.ToArray())
-            {
-                call();
-            }
-        }
+        public void Invoke() => m_Calls?.Invoke();
     }
 }
