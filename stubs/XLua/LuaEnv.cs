@@ -1,17 +1,15 @@
-// Stand-in for xLua's LuaEnv: one Lua state (native Lua 5.4 from the NuGet package KeraLua) with
-// the CS table, typeof, require from Resources, DoString, Tick and Dispose, and LuaException for
-// errors that come back from Lua. Written from the callers in src/.
+// Stands in for xLua's LuaEnv, LuaException, LuaBase and LuaTable: one KeraLua state with CS, typeof and require from Resources; Lua functions as C# delegates.
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
 using System.Text;
 using KeraLua;
 using LuaAPI = XLua.LuaDLL.Lua;
 
 namespace XLua
 {
-    /// <summary>
-    /// An error raised in Lua, brought back to C#. The message is Lua's, with its traceback.
-    /// </summary>
     public class LuaException : Exception
     {
         public LuaException(string message) : base(message)
@@ -21,57 +19,21 @@ namespace XLua
 
     public class LuaEnv : IDisposable
     {
-        /// <summary>
-        /// Every use of the state takes this lock, so calls from several threads take turns.
-        /// </summary>
         public readonly object luaEnvLock = new object();
-
-        /// <summary>
-        /// Registry reference of the message handler that DoString and the bridges pass to
-        /// lua_pcall: it turns the error into text with a traceback.
-        /// </summary>
         public int errorFuncRef = -1;
-
-        private KeraLua.Lua state;
-        private IntPtr mainState;
-        private ObjectTranslator translator;
-        private readonly ConcurrentQueue<int> refsToRelease = new ConcurrentQueue<int>();
+        internal readonly ObjectTranslator Translator;
+        internal readonly ConcurrentQueue<int> Released = new ConcurrentQueue<int>();
+        private readonly KeraLua.Lua state = new KeraLua.Lua(true);
         private bool disposed;
 
         public LuaEnv()
         {
-            state = new KeraLua.Lua(true);
-            mainState = state.Handle;
-            translator = new ObjectTranslator(this, mainState);
-            ObjectTranslatorPool.Instance.Add(mainState, translator);
-            lock (luaEnvLock)
-            {
-                translator.OpenLibrary(mainState);
-                errorFuncRef = translator.errorFuncRef;
-            }
+            Translator = new ObjectTranslator(this, state.Handle);
+            errorFuncRef = Translator.errorFuncRef;
         }
 
-        /// <summary>
-        /// The main Lua state. Zero once disposed.
-        /// </summary>
-        public IntPtr L
-        {
-            get { return disposed ? IntPtr.Zero : mainState; }
-        }
+        public IntPtr L => disposed ? IntPtr.Zero : state.Handle;
 
-        internal ObjectTranslator Translator
-        {
-            get { return translator; }
-        }
-
-        internal bool IsDisposed
-        {
-            get { return disposed; }
-        }
-
-        /// <summary>
-        /// The global table.
-        /// </summary>
         public LuaTable Global
         {
             get
@@ -85,96 +47,59 @@ namespace XLua
             }
         }
 
-        /// <summary>
-        /// Runs chunk (its errors name it chunkName) and returns what it returns. With env, the
-        /// chunk sees that table as its globals.
-        /// </summary>
-        public object[] DoString(string chunk, string chunkName = "chunk", LuaTable env = null)
+        public object[] DoString(string chunk, string chunkName = "chunk")
         {
             lock (luaEnvLock)
             {
                 ThrowIfDisposed();
-                ReleaseRefs();
-                IntPtr L = mainState;
-                int oldTop = state.GetTop();
-                int errFunc = LuaAPI.load_error_func(L, errorFuncRef);
-                if (chunk != null && chunk.Length > 0 && chunk[0] == '\uFEFF')
+                Tick();
+                int top = state.GetTop();
+                int errFunc = LuaAPI.load_error_func(state.Handle, errorFuncRef);
+                if (state.LoadBuffer(Encoding.UTF8.GetBytes(chunk.TrimStart('\uFEFF')), chunkName) != LuaStatus.OK
+                    || state.PCall(0, -1, errFunc) != LuaStatus.OK)
                 {
-                    chunk = chunk.Substring(1);
+                    ThrowExceptionFromError(top);
                 }
-                byte[] code = Encoding.UTF8.GetBytes(chunk ?? "");
-                if (state.LoadBuffer(code, chunkName) != LuaStatus.OK)
-                {
-                    ThrowExceptionFromError(oldTop);
-                }
-                if (env != null)
-                {
-                    env.PushTo(L);
-                    state.SetUpValue(-2, 1);
-                }
-                if (state.PCall(0, -1, errFunc) != LuaStatus.OK)
-                {
-                    ThrowExceptionFromError(oldTop);
-                }
-                int count = state.GetTop() - errFunc;
-                object[] results = new object[count];
-                for (int i = 0; i < count; i++)
-                {
-                    results[i] = translator.GetObject(L, errFunc + 1 + i, typeof(object));
-                }
-                state.SetTop(oldTop);
+                object[] results = Enumerable.Range(errFunc + 1, state.GetTop() - errFunc)
+                    .Select(i => Translator.GetObject(state.Handle, i, typeof(object))).ToArray();
+                state.SetTop(top);
                 return results;
             }
         }
 
-        /// <summary>
-        /// Called every frame: gives back the Lua values C# no longer holds and lets Lua's
-        /// collector take a step.
-        /// </summary>
+        // Gives back the Lua values C# let go of and steps the collector.
         public void Tick()
         {
             lock (luaEnvLock)
             {
-                if (disposed)
+                if (!disposed)
                 {
-                    return;
+                    while (Released.TryDequeue(out int reference))
+                    {
+                        state.Unref(LuaRegistry.Index, reference);
+                    }
+                    state.GarbageCollector(LuaGC.Step, 0);
                 }
-                ReleaseRefs();
-                state.GarbageCollector(LuaGC.Step, 0);
             }
         }
 
-        /// <summary>
-        /// Closes the state. Once disposed, this environment cannot run more Lua.
-        /// </summary>
         public void Dispose()
         {
             lock (luaEnvLock)
             {
-                if (disposed)
+                if (!disposed)
                 {
-                    return;
+                    state.Close();
+                    ObjectTranslatorPool.Instance.Remove(state.Handle);
+                    disposed = true;
                 }
-                ReleaseRefs();
-                state.Close();
-                ObjectTranslatorPool.Instance.Remove(mainState);
-                translator.Clear();
-                disposed = true;
             }
         }
 
-        /// <summary>
-        /// Takes the error value on top of the stack, resets the stack to oldTop and throws it as
-        /// a LuaException.
-        /// </summary>
+        // Throws the error on top of the stack as a LuaException, the stack reset to oldTop.
         public void ThrowExceptionFromError(int oldTop)
         {
-            IntPtr L = mainState;
-            string message = LuaAPI.lua_tostring(L, -1);
-            if (message == null)
-            {
-                message = "(error object is a " + state.TypeName(-1) + " value)";
-            }
+            string message = LuaAPI.lua_tostring(state.Handle, -1) ?? "(error object is a " + state.TypeName(-1) + " value)";
             state.SetTop(oldTop);
             throw new LuaException(message);
         }
@@ -183,29 +108,113 @@ namespace XLua
         {
             if (disposed)
             {
-                throw new ObjectDisposedException("LuaEnv", "this LuaEnv has been disposed");
+                throw new ObjectDisposedException("LuaEnv");
+            }
+        }
+    }
+
+    // A Lua value C# holds through a registry reference.
+    public abstract class LuaBase
+    {
+        protected int luaReference;
+        protected LuaEnv luaEnv;
+
+        public LuaBase(int reference, LuaEnv luaenv)
+        {
+            luaReference = reference;
+            luaEnv = luaenv;
+        }
+
+        ~LuaBase()
+        {
+            luaEnv.Released.Enqueue(luaReference);
+        }
+
+        internal int Reference => luaReference;
+    }
+
+    public class LuaTable : LuaBase
+    {
+        public LuaTable(int reference, LuaEnv luaenv) : base(reference, luaenv)
+        {
+        }
+
+        public T Get<T>(string key)
+        {
+            lock (luaEnv.luaEnvLock)
+            {
+                luaEnv.ThrowIfDisposed();
+                IntPtr L = luaEnv.L;
+                int top = LuaAPI.lua_gettop(L);
+                LuaAPI.lua_getref(L, luaReference);
+                LuaAPI.lua_pushstring(L, key);
+                if (LuaAPI.xlua_pgettable(L, -2) != 0)
+                {
+                    luaEnv.ThrowExceptionFromError(top);
+                }
+                try
+                {
+                    return (T)luaEnv.Translator.GetObject(L, -1, typeof(T));
+                }
+                finally
+                {
+                    LuaAPI.lua_settop(L, top);
+                }
+            }
+        }
+    }
+
+    // A Lua function behind a C# delegate.
+    internal class LuaDelegate : LuaBase
+    {
+        private static readonly ConcurrentDictionary<Type, Func<LuaDelegate, Delegate>> makers = new ConcurrentDictionary<Type, Func<LuaDelegate, Delegate>>();
+
+        public LuaDelegate(int reference, LuaEnv luaenv) : base(reference, luaenv)
+        {
+        }
+
+        public object Call(object[] args, Type returnType)
+        {
+            lock (luaEnv.luaEnvLock)
+            {
+                luaEnv.ThrowIfDisposed();
+                IntPtr L = luaEnv.L;
+                int top = LuaAPI.lua_gettop(L);
+                LuaAPI.State(L).CheckStack(args.Length + 3);
+                int errFunc = LuaAPI.load_error_func(L, luaEnv.errorFuncRef);
+                LuaAPI.lua_getref(L, luaReference);
+                foreach (object arg in args)
+                {
+                    luaEnv.Translator.Push(L, arg);
+                }
+                if (LuaAPI.lua_pcall(L, args.Length, 1, errFunc) != 0)
+                {
+                    luaEnv.ThrowExceptionFromError(top);
+                }
+                try
+                {
+                    return returnType == typeof(void) ? null : luaEnv.Translator.GetObject(L, -1, returnType);
+                }
+                finally
+                {
+                    LuaAPI.lua_settop(L, top);
+                }
             }
         }
 
-        /// <summary>
-        /// Called from any thread (finalizers too): the reference is released at the next Tick,
-        /// DoString or Dispose, under the lock.
-        /// </summary>
-        internal void EnqueueRelease(int reference)
+        // Per delegate type, compiles f => (a, b, ...) => (R)f.Call(new object[] { a, b, ... }, typeof(R)).
+        internal static Delegate Make(LuaDelegate function, Type type) => makers.GetOrAdd(type, t =>
         {
-            if (!disposed)
+            MethodInfo invoke = t.GetMethod("Invoke");
+            ParameterExpression self = Expression.Parameter(typeof(LuaDelegate));
+            ParameterExpression[] ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+            Expression call = Expression.Call(self, typeof(LuaDelegate).GetMethod("Call"),
+                Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))), Expression.Constant(invoke.ReturnType));
+            if (invoke.ReturnType != typeof(void))
             {
-                refsToRelease.Enqueue(reference);
+                call = Expression.Convert(call, invoke.ReturnType);
             }
-        }
-
-        private void ReleaseRefs()
-        {
-            int reference;
-            while (refsToRelease.TryDequeue(out reference))
-            {
-                state.Unref(LuaRegistry.Index, reference);
-            }
-        }
+            return Expression.Lambda<Func<LuaDelegate, Delegate>>(Expression.Lambda(t, call, ps), self).Compile();
+        })(function);
     }
 }

@@ -1,11 +1,7 @@
-// Stand-in for xLua's ObjectTranslator and ObjectTranslatorPool: the C# objects Lua holds (as
-// userdata with a metatable per type), C#<->Lua value conversion, delegates and bridges made from
-// Lua functions and tables, and the trampoline every C# function Lua calls runs under. Written from
-// the callers in src/ (the generated wraps in src/XLua/CSObjectWrap).
+// Stands in for xLua's ObjectTranslator and ObjectTranslatorPool: C# objects as Lua userdata, value conversion, class tables and the trampoline C# functions run under.
 using System;
-using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -21,28 +17,12 @@ namespace XLua
 
         private readonly Dictionary<IntPtr, ObjectTranslator> translators = new Dictionary<IntPtr, ObjectTranslator>();
 
-        /// <summary>
-        /// The translator of the LuaEnv that L (its main state or one of its coroutines) belongs to.
-        /// </summary>
+        // The translator of the LuaEnv that L (its main state or a coroutine of it) belongs to.
         public ObjectTranslator Find(IntPtr L)
         {
-            if (L == IntPtr.Zero)
-            {
-                return null;
-            }
             lock (translators)
             {
-                ObjectTranslator translator;
-                if (translators.TryGetValue(L, out translator))
-                {
-                    return translator;
-                }
-                KeraLua.Lua mainThread = KeraLua.Lua.FromIntPtr(L).MainThread;
-                if (mainThread != null && translators.TryGetValue(mainThread.Handle, out translator))
-                {
-                    return translator;
-                }
-                return null;
+                return translators.GetValueOrDefault(L) ?? translators.GetValueOrDefault(LuaAPI.State(L).MainThread.Handle);
             }
         }
 
@@ -65,251 +45,107 @@ namespace XLua
 
     public class ObjectTranslator
     {
-        /// <summary>
-        /// The light userdata a C# function's trampoline returns in front of an error message; the
-        /// Lua wrapper around the function sees it and raises the error with error().
-        /// </summary>
-        internal static readonly IntPtr ErrorMark = Marshal.AllocHGlobal(1);
-
-        /// <summary>
-        /// Key (a light userdata) in the metatables of C# objects: marks userdata as ours.
-        /// </summary>
+        // In front of an error message, tells the Lua wrapper around a C# function to raise it.
+        private static readonly IntPtr ErrorMark = Marshal.AllocHGlobal(1);
+        // A key in the metatables of C# objects.
         internal static readonly IntPtr ObjectMark = Marshal.AllocHGlobal(1);
 
-        private static readonly ConcurrentDictionary<string, Type> typesByName = new ConcurrentDictionary<string, Type>();
-        private static readonly ConcurrentDictionary<Type, MethodInfo> wrapRegisters = new ConcurrentDictionary<Type, MethodInfo>();
-        private static readonly ConcurrentDictionary<Type, MethodInfo> bridgeCreators = new ConcurrentDictionary<Type, MethodInfo>();
+        private const string Library = @"
+local mark, find_type, loader = ...
+local error, rawget, rawset, setmetatable = error, rawget, rawset, setmetatable
+local lib = {}
+local function check(first, ...)
+    if first == mark then error((...), 2) end
+    return first, ...
+end
+function lib.wrap(f) return function(...) return check(f(...)) end end
+function lib.pget(t, k) return t[k] end
+function lib.pset(t, k, v) t[k] = v end
+function lib.err(e) return debug.traceback(tostring(e), 2) end
+function lib.index(methods, getters, fallback)
+    return function(o, k)
+        local m = rawget(methods, k)
+        if m ~= nil then return m end
+        local g = getters[k]
+        if g ~= nil then return g(o) end
+        return fallback(o, k, methods)
+    end
+end
+function lib.newindex(setters, fallback, static)
+    return function(o, k, v)
+        local s = setters[k]
+        if s == nil then fallback(o, k, v) elseif static then s(v) else s(o, v) end
+    end
+end
+lib.cache = setmetatable({}, { __mode = 'v' })
+find_type, loader = lib.wrap(find_type), lib.wrap(loader)
+local function namespace(path)
+    return setmetatable({}, { __index = function(ns, k)
+        local full = path == '' and k or path .. '.' .. k
+        local v = find_type(full) or namespace(full)
+        rawset(ns, k, v)
+        return v
+    end })
+end
+CS = namespace('')
+function typeof(c) return c.UnderlyingSystemType end
+table.insert(package.searchers, 2, loader)
+return lib
+";
 
-        private static readonly lua_CSFunction findTypeFunction = FindTypeFunction;
-        private static readonly lua_CSFunction requireLoaderFunction = RequireLoader;
-
-        internal readonly LuaEnv luaEnv;
-        internal int wrapRef;
-        internal int pgettableRef;
-        internal int psettableRef;
-        internal int errorFuncRef;
-        internal int cacheRef;
-        internal int objIndexFactoryRef;
-        internal int objNewIndexFactoryRef;
-        internal int classIndexFactoryRef;
-        internal int classNewIndexFactoryRef;
-
+        internal readonly int wrapRef, pgetRef, psetRef, errorFuncRef, cacheRef, indexRef, newIndexRef;
+        private readonly LuaEnv luaEnv;
         private readonly List<object> objects = new List<object>();
         private readonly Stack<int> freeSlots = new Stack<int>();
-        private readonly Dictionary<object, int> objectSlots = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
+        private readonly Dictionary<object, int> slots = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
         private readonly Dictionary<Type, int> metaRefs = new Dictionary<Type, int>();
         private readonly Dictionary<Type, int> classRefs = new Dictionary<Type, int>();
-        private readonly HashSet<Type> registering = new HashSet<Type>();
-
-        // The native entry points handed to Lua. Kept here so the GC never collects a delegate
-        // that Lua can still call.
+        // Keeps alive every native entry point handed to Lua.
         private readonly Dictionary<lua_CSFunction, KeraLua.LuaFunction> natives = new Dictionary<lua_CSFunction, KeraLua.LuaFunction>();
 
         internal ObjectTranslator(LuaEnv luaenv, IntPtr L)
         {
             luaEnv = luaenv;
-        }
-
-        private const string WrapperSource = @"
-local mark = ...
-local error = error
-local function check(first, ...)
-    if first == mark then
-        error((...), 2)
-    end
-    return first, ...
-end
-return function(f)
-    return function(...)
-        return check(f(...))
-    end
-end
-";
-
-        private const string LibrarySource = @"
-local find_type, require_loader = ...
-local rawset, setmetatable, type, tostring = rawset, setmetatable, type, tostring
-local traceback = debug.traceback
-local lib = {}
-
-function lib.pgettable(t, k)
-    return t[k]
-end
-
-function lib.psettable(t, k, v)
-    t[k] = v
-end
-
-function lib.errorfunc(e)
-    if type(e) ~= 'string' then
-        e = tostring(e)
-    end
-    return traceback(e, 2)
-end
-
-function lib.objindex(methods, getters, fallback)
-    return function(obj, key)
-        local m = methods[key]
-        if m ~= nil then
-            return m
-        end
-        local g = getters[key]
-        if g ~= nil then
-            return g(obj)
-        end
-        return fallback(obj, key, methods)
-    end
-end
-
-function lib.objnewindex(setters, fallback)
-    return function(obj, key, value)
-        local s = setters[key]
-        if s ~= nil then
-            s(obj, value)
-            return
-        end
-        fallback(obj, key, value)
-    end
-end
-
-function lib.classindex(getters, fallback)
-    return function(cls, key)
-        local g = getters[key]
-        if g ~= nil then
-            return g()
-        end
-        return fallback(cls, key)
-    end
-end
-
-function lib.classnewindex(setters, fallback)
-    return function(cls, key, value)
-        local s = setters[key]
-        if s ~= nil then
-            s(value)
-            return
-        end
-        fallback(cls, key, value)
-    end
-end
-
-lib.cache = setmetatable({}, { __mode = 'v' })
-
-local function namespace(path)
-    return setmetatable({}, { __index = function(ns, key)
-        if type(key) ~= 'string' then
-            return nil
-        end
-        local full = path == '' and key or path .. '.' .. key
-        local found = find_type(full)
-        if found == nil then
-            found = namespace(full)
-        end
-        rawset(ns, key, found)
-        return found
-    end })
-end
-
-CS = namespace('')
-
-function typeof(cls)
-    return cls.UnderlyingSystemType
-end
-
-table.insert(package.searchers, 2, require_loader)
-
-return lib
-";
-
-        /// <summary>
-        /// Sets up the state: the function wrapper, CS, typeof, the Resources searcher for require
-        /// and the helpers kept in the registry.
-        /// </summary>
-        internal void OpenLibrary(IntPtr L)
-        {
-            KeraLua.Lua state = LuaAPI.State(L);
-            LoadChunk(state, WrapperSource, "=[xlua wrapper]");
-            state.PushLightUserData(ErrorMark);
-            CheckStatus(state, state.PCall(1, 1, 0));
-            wrapRef = state.Ref(LuaRegistry.Index);
-
-            LoadChunk(state, LibrarySource, "=[xlua]");
-            PushCSFunction(L, findTypeFunction);
-            PushCSFunction(L, requireLoaderFunction);
-            CheckStatus(state, state.PCall(2, 1, 0));
-            pgettableRef = RefField(state, "pgettable");
-            psettableRef = RefField(state, "psettable");
-            errorFuncRef = RefField(state, "errorfunc");
-            cacheRef = RefField(state, "cache");
-            objIndexFactoryRef = RefField(state, "objindex");
-            objNewIndexFactoryRef = RefField(state, "objnewindex");
-            classIndexFactoryRef = RefField(state, "classindex");
-            classNewIndexFactoryRef = RefField(state, "classnewindex");
-            state.Pop(1);
-        }
-
-        internal void Clear()
-        {
-            objects.Clear();
-            freeSlots.Clear();
-            objectSlots.Clear();
-            metaRefs.Clear();
-            classRefs.Clear();
-            natives.Clear();
-        }
-
-        private static void LoadChunk(KeraLua.Lua state, string source, string name)
-        {
-            CheckStatus(state, state.LoadBuffer(Encoding.UTF8.GetBytes(source), name));
-        }
-
-        private static void CheckStatus(KeraLua.Lua state, LuaStatus status)
-        {
-            if (status != LuaStatus.OK)
+            ObjectTranslatorPool.Instance.Add(L, this);
+            KeraLua.Lua s = LuaAPI.State(L);
+            s.LoadBuffer(Encoding.UTF8.GetBytes(Library), "=[xlua]");
+            s.PushLightUserData(ErrorMark);
+            PushNative(L, FindClass);
+            PushNative(L, RequireLoader);
+            s.PCall(3, 1, 0);
+            int Field(string name)
             {
-                string message = LuaAPI.ToUtf8String(state, -1);
-                state.Pop(1);
-                throw new LuaException(message);
+                s.GetField(-1, name);
+                return s.Ref(LuaRegistry.Index);
             }
+            (wrapRef, pgetRef, psetRef, errorFuncRef) = (Field("wrap"), Field("pget"), Field("pset"), Field("err"));
+            (cacheRef, indexRef, newIndexRef) = (Field("cache"), Field("index"), Field("newindex"));
+            s.Pop(1);
         }
 
-        private static int RefField(KeraLua.Lua state, string name)
+        private void PushNative(IntPtr L, lua_CSFunction func)
         {
-            LuaAPI.PushUtf8String(state, name);
-            state.RawGet(-2);
-            return state.Ref(LuaRegistry.Index);
-        }
-
-        // ---------------------------------------------------------------- C# functions
-
-        /// <summary>
-        /// Pushes func as a Lua function: a Lua wrapper around a native entry point that runs func
-        /// under CallCSFunction.
-        /// </summary>
-        internal void PushCSFunction(IntPtr L, lua_CSFunction func)
-        {
-            KeraLua.LuaFunction native;
             lock (natives)
             {
-                if (!natives.TryGetValue(func, out native))
+                if (!natives.TryGetValue(func, out KeraLua.LuaFunction native))
                 {
-                    native = l => CallCSFunction(func, l);
-                    natives.Add(func, native);
+                    natives[func] = native = l => Trampoline(func, l);
                 }
+                LuaAPI.State(L).PushCFunction(native);
             }
-            KeraLua.Lua state = LuaAPI.State(L);
-            state.CheckStack(4);
-            state.RawGetInteger(LuaRegistry.Index, wrapRef);
-            state.PushCFunction(native);
-            CheckStatus(state, state.PCall(1, 1, 0));
         }
 
-        /// <summary>
-        /// The trampoline. Runs func; a C# exception escaping it becomes an error message as
-        /// luaL_error leaves one. For an error it returns (ErrorMark, message), and the Lua wrapper
-        /// raises the error with error(): no Lua error ever unwinds through managed frames.
-        /// </summary>
-        private static int CallCSFunction(lua_CSFunction func, IntPtr L)
+        // Pushes func as a Lua function: the Lua wrapper around its native entry point.
+        internal void PushCSFunction(IntPtr L, lua_CSFunction func)
+        {
+            LuaAPI.lua_getref(L, wrapRef);
+            PushNative(L, func);
+            LuaAPI.lua_pcall(L, 1, 1, 0);
+        }
+
+        // Runs func. A C# exception becomes an error message, as luaL_error leaves one; an error
+        // returns (ErrorMark, message) and the Lua wrapper raises it: Lua never unwinds managed frames.
+        private static int Trampoline(lua_CSFunction func, IntPtr L)
         {
             try
             {
@@ -320,146 +156,67 @@ return lib
                 }
                 catch (Exception e)
                 {
-                    count = LuaAPI.luaL_error(L, "c# exception:" + Unwrap(e));
+                    while (e is TargetInvocationException && e.InnerException != null)
+                    {
+                        e = e.InnerException;
+                    }
+                    count = LuaAPI.luaL_error(L, "c# exception:" + e);
                 }
-                if (count == LuaAPI.ErrorReturn)
+                if (count != LuaAPI.ErrorReturn)
                 {
-                    KeraLua.Lua state = LuaAPI.State(L);
-                    state.PushLightUserData(ErrorMark);
-                    state.Insert(-2);
-                    return 2;
+                    return count;
                 }
-                return count;
+                LuaAPI.State(L).PushLightUserData(ErrorMark);
+                LuaAPI.State(L).Insert(-2);
+                return 2;
             }
             catch (Exception e)
             {
+                // Nothing may escape into native code.
                 Console.Error.WriteLine("xLua stand-in: " + e);
                 return 0;
             }
         }
 
-        internal static Exception Unwrap(Exception e)
-        {
-            while (e is TargetInvocationException && e.InnerException != null)
-            {
-                e = e.InnerException;
-            }
-            return e;
-        }
-
-        // ---------------------------------------------------------------- objects
-
-        /// <summary>
-        /// Pushes o as Lua sees it: nil, boolean, number, string, a LuaBase's value, or userdata
-        /// for any other object (the same userdata each time for the same reference object).
-        /// </summary>
+        // Pushes o: nil, boolean, number, string, a LuaBase's value, else a userdata (one per reference object).
         public void Push(IntPtr L, object o)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            if (o == null)
-            {
-                state.PushNil();
-                return;
-            }
+            KeraLua.Lua s = LuaAPI.State(L);
             switch (o)
             {
+                case null:
+                    s.PushNil();
+                    return;
                 case bool b:
-                    state.PushBoolean(b);
+                    s.PushBoolean(b);
                     return;
-                case string s:
-                    LuaAPI.PushUtf8String(state, s);
+                case string str:
+                    LuaAPI.lua_pushstring(L, str);
                     return;
-                case int i:
-                    state.PushInteger(i);
+                case float or double or decimal:
+                    s.PushNumber(Convert.ToDouble(o));
                     return;
-                case long l:
-                    state.PushInteger(l);
-                    return;
-                case float f:
-                    state.PushNumber(f);
-                    return;
-                case double d:
-                    state.PushNumber(d);
-                    return;
-                case byte u8:
-                    state.PushInteger(u8);
-                    return;
-                case sbyte i8:
-                    state.PushInteger(i8);
-                    return;
-                case short i16:
-                    state.PushInteger(i16);
-                    return;
-                case ushort u16:
-                    state.PushInteger(u16);
-                    return;
-                case uint u32:
-                    state.PushInteger(u32);
-                    return;
-                case ulong u64:
-                    state.PushInteger((long)u64);
-                    return;
-                case char c:
-                    state.PushInteger(c);
-                    return;
-                case decimal m:
-                    state.PushNumber((double)m);
-                    return;
-                case Enum e:
-                    state.PushInteger(Convert.ToInt64(e));
-                    return;
-                case IntPtr p:
-                    state.PushLightUserData(p);
+                case IConvertible when o is Enum || o.GetType().IsPrimitive:
+                    s.PushInteger(Convert.ToInt64(o));
                     return;
                 case LuaBase lb:
-                    if (lb.Env == luaEnv)
-                    {
-                        lb.PushTo(L);
-                        return;
-                    }
-                    break;
+                    LuaAPI.lua_getref(L, lb.Reference);
+                    return;
             }
-            PushObject(L, o);
-        }
-
-        private void PushObject(IntPtr L, object o)
-        {
-            KeraLua.Lua state = LuaAPI.State(L);
-            state.CheckStack(4);
-            Type type = o.GetType();
-            bool cached = !type.IsValueType;
-            int slot;
-            if (cached && objectSlots.TryGetValue(o, out slot))
+            bool cached = !o.GetType().IsValueType;
+            if (cached && slots.TryGetValue(o, out int slot))
             {
-                state.RawGetInteger(LuaRegistry.Index, cacheRef);
-                if (state.RawGetInteger(-1, slot) == LuaType.UserData)
+                LuaAPI.lua_getref(L, cacheRef);
+                if (s.RawGetInteger(-1, slot) == LuaType.UserData)
                 {
-                    state.Remove(-2);
+                    s.Remove(-2);
                     return;
                 }
-                state.Pop(2);
+                s.Pop(2);
             }
-            int metaRef = EnsureObjectMeta(L, type);
-            slot = AddObject(o, cached);
-            IntPtr block = state.NewUserData(sizeof(int));
-            Marshal.WriteInt32(block, slot);
-            state.RawGetInteger(LuaRegistry.Index, metaRef);
-            state.SetMetaTable(-2);
-            if (cached)
+            int meta = EnsureRef(L, o.GetType(), false);
+            if (freeSlots.TryPop(out slot))
             {
-                state.RawGetInteger(LuaRegistry.Index, cacheRef);
-                state.PushCopy(-2);
-                state.RawSetInteger(-2, slot);
-                state.Pop(1);
-            }
-        }
-
-        private int AddObject(object o, bool cached)
-        {
-            int slot;
-            if (freeSlots.Count > 0)
-            {
-                slot = freeSlots.Pop();
                 objects[slot] = o;
             }
             else
@@ -467,418 +224,187 @@ return lib
                 slot = objects.Count;
                 objects.Add(o);
             }
+            Marshal.WriteInt32(s.NewUserData(sizeof(int)), slot);
+            LuaAPI.lua_getref(L, meta);
+            s.SetMetaTable(-2);
             if (cached)
             {
-                objectSlots[o] = slot;
+                slots[o] = slot;
+                LuaAPI.lua_getref(L, cacheRef);
+                s.PushCopy(-2);
+                s.RawSetInteger(-2, slot);
+                s.Pop(1);
             }
-            return slot;
         }
 
-        internal void RemoveObject(int slot)
+        // __gc of C# objects.
+        internal void Release(IntPtr L)
         {
-            if (slot < 0 || slot >= objects.Count || objects[slot] == null)
-            {
-                return;
-            }
+            int slot = Slot(L, 1);
             object o = objects[slot];
             objects[slot] = null;
             freeSlots.Push(slot);
-            int current;
-            if (!o.GetType().IsValueType && objectSlots.TryGetValue(o, out current) && current == slot)
+            if (slots.TryGetValue(o, out int current) && current == slot)
             {
-                objectSlots.Remove(o);
+                slots.Remove(o);
             }
         }
 
-        /// <summary>
-        /// The slot of the C# object at index, or -1 when the value there is not one of ours.
-        /// </summary>
-        internal static int GetObjectSlot(KeraLua.Lua state, int index)
+        // The slot of the C# object at index, or -1.
+        private static int Slot(IntPtr L, int index)
         {
-            if (state.Type(index) != LuaType.UserData || !state.GetMetaTable(index))
+            KeraLua.Lua s = LuaAPI.State(L);
+            if (s.Type(index) != LuaType.UserData || !s.GetMetaTable(index))
             {
                 return -1;
             }
-            state.PushLightUserData(ObjectMark);
-            state.RawGet(-2);
-            bool ours = state.ToBoolean(-1);
-            state.Pop(2);
-            if (!ours)
-            {
-                return -1;
-            }
-            return Marshal.ReadInt32(state.ToUserData(index));
+            s.PushLightUserData(ObjectMark);
+            bool ours = s.RawGet(-2) == LuaType.Boolean;
+            s.Pop(2);
+            return ours ? Marshal.ReadInt32(s.ToUserData(index)) : -1;
         }
 
-        /// <summary>
-        /// The C# object at index, or null when the value there is not one.
-        /// </summary>
         public object FastGetCSObj(IntPtr L, int index)
         {
-            int slot = GetObjectSlot(LuaAPI.State(L), index);
-            return slot >= 0 && slot < objects.Count ? objects[slot] : null;
+            int slot = Slot(L, index);
+            return slot < 0 ? null : objects[slot];
         }
 
-        /// <summary>
-        /// The value at index as type: numbers converted, a table as LuaTable or through a
-        /// generated bridge for an interface, a function as LuaFunction or a delegate of type, C#
-        /// objects as they are (the caller's cast checks them).
-        /// </summary>
+        public T GetDelegate<T>(IntPtr L, int index) where T : class => (T)GetObject(L, index, typeof(T));
+
+        // The value at index as type: numbers and strings converted, a table through a generated
+        // bridge for an interface, else as LuaTable, a function as a delegate, C# objects as they are.
         public object GetObject(IntPtr L, int index, Type type)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            index = state.AbsIndex(index);
-            Type underlying = Nullable.GetUnderlyingType(type);
-            LuaType luaType = state.Type(index);
-            switch (luaType)
+            KeraLua.Lua s = LuaAPI.State(L);
+            switch (s.Type(index))
             {
-                case LuaType.None:
-                case LuaType.Nil:
-                    return type.IsValueType && underlying == null ? Activator.CreateInstance(type) : null;
                 case LuaType.Boolean:
-                    return ConvertValue(state.ToBoolean(index), type);
+                    return ConvertTo(s.ToBoolean(index), type);
                 case LuaType.Number:
-                    if (state.IsInteger(index))
-                    {
-                        return ConvertValue(state.ToInteger(index), type);
-                    }
-                    return ConvertValue(state.ToNumber(index), type);
+                    return ConvertTo(s.IsInteger(index) ? (object)s.ToInteger(index) : s.ToNumber(index), type);
                 case LuaType.String:
-                    return ConvertValue(LuaAPI.ToUtf8String(state, index), type);
+                    return ConvertTo(LuaAPI.lua_tostring(L, index), type);
                 case LuaType.Table:
-                    return GetTable(L, index, type);
+                    s.PushCopy(index);
+                    int table = s.Ref(LuaRegistry.Index);
+                    MethodInfo create = type.IsInterface ? Generated(type, "Bridge")?.GetMethod("__Create") : null;
+                    return create != null ? create.Invoke(null, new object[] { table, luaEnv }) : new LuaTable(table, luaEnv);
                 case LuaType.Function:
-                    if (typeof(Delegate).IsAssignableFrom(type) && type != typeof(Delegate) && type != typeof(MulticastDelegate))
+                    if (!typeof(Delegate).IsAssignableFrom(type))
                     {
-                        return NewFunction(L, index).ToDelegate(type);
+                        return null;
                     }
-                    return NewFunction(L, index);
+                    s.PushCopy(index);
+                    return LuaDelegate.Make(new LuaDelegate(s.Ref(LuaRegistry.Index), luaEnv), type);
                 case LuaType.UserData:
-                    object o = FastGetCSObj(L, index);
-                    if (o != null && !type.IsInstanceOfType(o) && (type.IsPrimitive || type.IsEnum))
-                    {
-                        return ConvertValue(o, type);
-                    }
-                    return o;
-                case LuaType.LightUserData:
-                    return state.ToUserData(index);
+                    return FastGetCSObj(L, index);
             }
-            return null;
+            return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
         }
 
-        /// <summary>
-        /// The value at index as a delegate of type T (null for nil).
-        /// </summary>
-        public T GetDelegate<T>(IntPtr L, int index) where T : class
+        private static object ConvertTo(object value, Type type)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            LuaType luaType = state.Type(index);
-            if (luaType == LuaType.Nil || luaType == LuaType.None)
-            {
-                return null;
-            }
-            if (luaType == LuaType.Function)
-            {
-                return (T)(object)NewFunction(L, index).ToDelegate(typeof(T));
-            }
-            object o = FastGetCSObj(L, index);
-            T result = o as T;
-            if (result == null)
-            {
-                throw new InvalidCastException("a " + state.TypeName(index) + " value is not a " + typeof(T));
-            }
-            return result;
-        }
-
-        private LuaFunction NewFunction(IntPtr L, int index)
-        {
-            KeraLua.Lua state = LuaAPI.State(L);
-            state.PushCopy(index);
-            return new LuaFunction(state.Ref(LuaRegistry.Index), luaEnv);
-        }
-
-        private object GetTable(IntPtr L, int index, Type type)
-        {
-            KeraLua.Lua state = LuaAPI.State(L);
-            if (type.IsArray)
-            {
-                Type elementType = type.GetElementType();
-                int length = (int)state.RawLen(index);
-                Array array = Array.CreateInstance(elementType, length);
-                for (int i = 0; i < length; i++)
-                {
-                    state.RawGetInteger(index, i + 1);
-                    array.SetValue(GetObject(L, -1, elementType), i);
-                    state.Pop(1);
-                }
-                return array;
-            }
-            if (type.IsInterface)
-            {
-                MethodInfo create = FindBridgeCreator(type);
-                if (create == null)
-                {
-                    throw new InvalidCastException("no generated bridge for " + type + " (XLua.CSObjectWrap." + WrapName(type) + "Bridge)");
-                }
-                state.PushCopy(index);
-                int reference = state.Ref(LuaRegistry.Index);
-                return create.Invoke(null, new object[] { reference, luaEnv });
-            }
-            state.PushCopy(index);
-            return new LuaTable(state.Ref(LuaRegistry.Index), luaEnv);
-        }
-
-        internal static object ConvertValue(object value, Type type)
-        {
-            if (value == null)
-            {
-                return null;
-            }
-            if (type == typeof(object) || type.IsInstanceOfType(value))
+            if (type.IsInstanceOfType(value))
             {
                 return value;
             }
-            Type target = Nullable.GetUnderlyingType(type) ?? type;
-            if (target.IsEnum)
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type.IsEnum)
             {
-                if (value is string name)
-                {
-                    return Enum.Parse(target, name);
-                }
-                return Enum.ToObject(target, Convert.ToInt64(value));
+                return Enum.ToObject(type, Convert.ToInt64(value));
             }
-            if (target == typeof(string))
-            {
-                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
-            }
-            if (target == typeof(char) && value is string text && text.Length == 1)
-            {
-                return text[0];
-            }
-            if (value is double d && IsIntegral(target))
+            if (value is double d && type != typeof(float) && type != typeof(decimal))
             {
                 value = Math.Truncate(d);
             }
-            return Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
-        internal static bool IsIntegral(Type type)
+        // Registry reference of type's object metatable or class table, from its generated wrap
+        // when it has one, else made for reflection.
+        internal int EnsureRef(IntPtr L, Type type, bool isClass)
         {
-            return type == typeof(int) || type == typeof(long) || type == typeof(short) || type == typeof(byte)
-                || type == typeof(uint) || type == typeof(ulong) || type == typeof(ushort) || type == typeof(sbyte);
-        }
-
-        internal static bool IsFloating(Type type)
-        {
-            return type == typeof(float) || type == typeof(double) || type == typeof(decimal);
-        }
-
-        // ---------------------------------------------------------------- types
-
-        internal void SetObjectMeta(Type type, int reference, IntPtr L)
-        {
-            int old;
-            if (metaRefs.TryGetValue(type, out old))
+            Dictionary<Type, int> refs = isClass ? classRefs : metaRefs;
+            if (!refs.TryGetValue(type, out int reference))
             {
-                LuaAPI.State(L).Unref(LuaRegistry.Index, old);
-            }
-            metaRefs[type] = reference;
-        }
-
-        internal void SetClass(Type type, int reference, IntPtr L)
-        {
-            int old;
-            if (classRefs.TryGetValue(type, out old))
-            {
-                LuaAPI.State(L).Unref(LuaRegistry.Index, old);
-            }
-            classRefs[type] = reference;
-        }
-
-        /// <summary>
-        /// Registry reference of the metatable for objects of type: from the type's generated wrap
-        /// when it has one, else made for reflection.
-        /// </summary>
-        internal int EnsureObjectMeta(IntPtr L, Type type)
-        {
-            int reference;
-            if (metaRefs.TryGetValue(type, out reference))
-            {
-                return reference;
-            }
-            RunWrapRegister(L, type);
-            if (!metaRefs.TryGetValue(type, out reference))
-            {
-                Utils.BeginObjectRegister(type, L, this, 0, 0, 0, 0);
-                Utils.EndObjectRegister(type, L, this, null, null, null, null, null);
-                reference = metaRefs[type];
-            }
-            return reference;
-        }
-
-        /// <summary>
-        /// Registry reference of the class table of type: from the type's generated wrap when it
-        /// has one, else made for reflection.
-        /// </summary>
-        internal int EnsureClass(IntPtr L, Type type)
-        {
-            int reference;
-            if (classRefs.TryGetValue(type, out reference))
-            {
-                return reference;
-            }
-            RunWrapRegister(L, type);
-            if (!classRefs.TryGetValue(type, out reference))
-            {
-                Utils.BeginClassRegister(type, L, LuaReflection.Construct, 1, 0, 0);
-                Utils.RegisterObject(L, this, -4, "UnderlyingSystemType", type);
-                Utils.EndClassRegister(type, L, this);
-                reference = classRefs[type];
-            }
-            return reference;
-        }
-
-        private void RunWrapRegister(IntPtr L, Type type)
-        {
-            MethodInfo register = wrapRegisters.GetOrAdd(type, FindWrapRegister);
-            if (register == null || !registering.Add(type))
-            {
-                return;
-            }
-            try
-            {
-                register.Invoke(null, new object[] { L });
-            }
-            catch (TargetInvocationException e)
-            {
-                throw Unwrap(e);
-            }
-            finally
-            {
-                registering.Remove(type);
-            }
-        }
-
-        internal static string WrapName(Type type)
-        {
-            return (type.FullName ?? type.Name).Replace(".", "").Replace("+", "");
-        }
-
-        private static MethodInfo FindWrapRegister(Type type)
-        {
-            Type wrap = FindGenerated(type, "Wrap");
-            return wrap == null ? null : wrap.GetMethod("__Register", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(IntPtr) }, null);
-        }
-
-        internal static MethodInfo FindBridgeCreator(Type type)
-        {
-            return bridgeCreators.GetOrAdd(type, t =>
-            {
-                Type bridge = FindGenerated(t, "Bridge");
-                return bridge == null ? null : bridge.GetMethod("__Create", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(int), typeof(LuaEnv) }, null);
-            });
-        }
-
-        /// <summary>
-        /// XLua.CSObjectWrap.&lt;full type name without dots&gt;&lt;suffix&gt;, looked for in the type's own
-        /// assembly and then in every loaded one.
-        /// </summary>
-        private static Type FindGenerated(Type type, string suffix)
-        {
-            if (type.IsGenericType || type.FullName == null)
-            {
-                return null;
-            }
-            string name = "XLua.CSObjectWrap." + WrapName(type) + suffix;
-            Type found = type.Assembly.GetType(name, false);
-            if (found != null)
-            {
-                return found;
-            }
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                found = assembly.GetType(name, false);
-                if (found != null)
+                Generated(type, "Wrap")?.GetMethod("__Register").Invoke(null, new object[] { L });
+                if (!refs.ContainsKey(type) && !isClass)
                 {
-                    return found;
+                    Utils.BeginObjectRegister(type, L, this, 0, 0, 0, 0);
+                    Utils.EndObjectRegister(type, L, this, null, null, null, null, null);
                 }
+                else if (!refs.ContainsKey(type))
+                {
+                    Utils.BeginClassRegister(type, L, LuaReflection.Constructor(type), 1, 0, 0);
+                    Utils.RegisterObject(L, this, -4, "UnderlyingSystemType", type);
+                    Utils.EndClassRegister(type, L, this);
+                }
+                reference = refs[type];
             }
-            return null;
+            return reference;
         }
 
-        internal static Type FindType(string fullName)
+        internal void SetRef(IntPtr L, Type type, bool isClass)
         {
-            Type cachedType;
-            if (typesByName.TryGetValue(fullName, out cachedType))
-            {
-                return cachedType;
-            }
+            (isClass ? classRefs : metaRefs)[type] = LuaAPI.State(L).Ref(LuaRegistry.Index);
+        }
+
+        private static Type Generated(Type type, string suffix) =>
+            FindType("XLua.CSObjectWrap." + type.FullName?.Replace(".", "").Replace("+", "") + suffix);
+
+        private static Type FindType(string name)
+        {
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                Type type = assembly.GetType(fullName, false);
-                if (type != null && (type.IsPublic || type.IsNestedPublic))
+                Type type = assembly.GetType(name, false);
+                if (type != null && type.IsPublic)
                 {
-                    typesByName[fullName] = type;
                     return type;
                 }
             }
             return null;
         }
 
-        /// <summary>
-        /// The Type a class table at index stands for (its UnderlyingSystemType).
-        /// </summary>
-        internal Type GetClassType(IntPtr L, int index)
+        // The type the class table at index (> 0) stands for.
+        internal Type ClassType(IntPtr L, int index)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            if (state.Type(index) != LuaType.Table)
+            KeraLua.Lua s = LuaAPI.State(L);
+            if (s.Type(index) != LuaType.Table)
             {
                 return null;
             }
-            index = state.AbsIndex(index);
-            LuaAPI.PushUtf8String(state, "UnderlyingSystemType");
-            state.RawGet(index);
+            s.PushString("UnderlyingSystemType");
+            s.RawGet(index);
             Type type = FastGetCSObj(L, -1) as Type;
-            state.Pop(1);
+            s.Pop(1);
             return type;
         }
 
-        /// <summary>
-        /// CS.&lt;name&gt;: the class table of the type named, or nothing (a namespace then).
-        /// </summary>
-        private static int FindTypeFunction(IntPtr L)
+        // CS.<name>: the class table of the named type, or nothing.
+        private static int FindClass(IntPtr L)
         {
-            ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
-            string name = LuaAPI.lua_tostring(L, 1);
-            Type type = name == null ? null : FindType(name);
+            Type type = FindType(LuaAPI.lua_tostring(L, 1));
             if (type == null)
             {
                 return 0;
             }
-            LuaAPI.lua_getref(L, translator.EnsureClass(L, type));
+            ObjectTranslator translator = ObjectTranslatorPool.Instance.Find(L);
+            LuaAPI.lua_getref(L, translator.EnsureRef(L, type, true));
             return 1;
         }
 
-        /// <summary>
-        /// require's searcher: loads 'name' from Resources ("name.lua", the file name.lua.txt).
-        /// </summary>
+        // require's searcher: 'name' loads Resources' "name.lua" (the file name.lua.txt).
         private static int RequireLoader(IntPtr L)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            string name = LuaAPI.lua_tostring(L, 1);
-            string path = name.Replace('.', '/') + ".lua";
+            string path = LuaAPI.lua_tostring(L, 1).Replace('.', '/') + ".lua";
             UnityEngine.TextAsset asset = UnityEngine.Resources.Load<UnityEngine.TextAsset>(path);
             if (asset == null)
             {
-                LuaAPI.lua_pushstring(L, "\n\tno resource '" + path + "' in Resources");
+                LuaAPI.lua_pushstring(L, "\n\tno resource '" + path + "'");
                 return 1;
             }
-            string text = asset.text ?? "";
-            if (text.Length > 0 && text[0] == '\uFEFF')
-            {
-                text = text.Substring(1);
-            }
-            if (state.LoadBuffer(Encoding.UTF8.GetBytes(text), "@" + path) != LuaStatus.OK)
+            if (LuaAPI.State(L).LoadBuffer(Encoding.UTF8.GetBytes(asset.text.TrimStart('\uFEFF')), "@" + path) != LuaStatus.OK)
             {
                 return LuaAPI.ErrorReturn;
             }

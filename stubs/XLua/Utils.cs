@@ -1,6 +1,4 @@
-// Stand-in for xLua's Utils registration helpers that the generated wraps in
-// src/XLua/CSObjectWrap call to build a type's object metatable and its class table. Written from
-// those callers and the stack slots they use.
+// Stands in for xLua's Utils: the registration calls the generated wraps make, with the wraps' stack slots.
 using System;
 using KeraLua;
 using XLua.LuaDLL;
@@ -10,172 +8,85 @@ namespace XLua
 {
     public static class Utils
     {
-        /// <summary>
-        /// Pushes the four tables of an object registration: the metatable (-4), methods (-3),
-        /// property getters (-2) and property setters (-1).
-        /// </summary>
+        // Pushes the object metatable (-4), methods (-3), getters (-2) and setters (-1).
         public static void BeginObjectRegister(Type type, IntPtr L, ObjectTranslator translator, int metaCount,
             int methodCount, int getterCount, int setterCount, int typeId = -1)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            state.CheckStack(12);
-            state.CreateTable(0, metaCount + 8);
-            state.CreateTable(0, methodCount);
-            state.CreateTable(0, getterCount);
-            state.CreateTable(0, setterCount);
+            for (int i = 0; i < 4; i++)
+            {
+                LuaAPI.State(L).NewTable();
+            }
         }
 
-        /// <summary>
-        /// Sets t[name] = func for the table at index (-3 methods, -2 getters, -1 setters between
-        /// BeginObjectRegister and EndObjectRegister; -4 the class table between BeginClassRegister
-        /// and EndClassRegister).
-        /// </summary>
+        // t[name] = func for the table at index.
         public static void RegisterFunc(IntPtr L, int index, string name, lua_CSFunction func)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            int table = state.AbsIndex(index);
-            LuaAPI.PushUtf8String(state, name);
             ObjectTranslatorPool.Instance.Find(L).PushCSFunction(L, func);
-            state.RawSet(table);
+            LuaAPI.State(L).SetField(index - 1, name);
         }
 
-        /// <summary>
-        /// Finishes an object registration: the metatable looks members up in the methods, then
-        /// the getters (called with the object), then by reflection on the object's type; a write
-        /// goes to the setters (called with the object and the value), then to reflection. The
-        /// four tables are popped. The indexers and base type are not used: reflection covers them.
-        /// </summary>
+        // Members not in methods or getters, and writes not in setters, go to reflection (LuaReflection).
         public static void EndObjectRegister(Type type, IntPtr L, ObjectTranslator translator, lua_CSFunction csIndexer,
             lua_CSFunction csNewIndexer, Type baseType, lua_CSFunction arrayIndexer, lua_CSFunction arrayNewIndexer)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            int top = state.GetTop();
-            int meta = top - 3;
-            int methods = top - 2;
-            int getters = top - 1;
-            int setters = top;
-
-            state.RawGetInteger(LuaRegistry.Index, translator.objIndexFactoryRef);
-            state.PushCopy(methods);
-            state.PushCopy(getters);
-            translator.PushCSFunction(L, LuaReflection.ObjectIndex);
-            CallFactory(state, 3);
-            SetField(state, meta, "__index");
-
-            state.RawGetInteger(LuaRegistry.Index, translator.objNewIndexFactoryRef);
-            state.PushCopy(setters);
-            translator.PushCSFunction(L, LuaReflection.ObjectNewIndex);
-            CallFactory(state, 2);
-            SetField(state, meta, "__newindex");
-
-            translator.PushCSFunction(L, LuaReflection.ObjectGc);
-            SetField(state, meta, "__gc");
-            translator.PushCSFunction(L, LuaReflection.ObjectToString);
-            SetField(state, meta, "__tostring");
-            translator.PushCSFunction(L, LuaReflection.ObjectEquals);
-            SetField(state, meta, "__eq");
-            translator.PushCSFunction(L, LuaReflection.ObjectCall);
-            SetField(state, meta, "__call");
-            foreach ((string name, lua_CSFunction function) in LuaReflection.Operators)
-            {
-                translator.PushCSFunction(L, function);
-                SetField(state, meta, name);
-            }
-            LuaAPI.PushUtf8String(state, type.FullName ?? type.Name);
-            SetField(state, meta, "__name");
-            state.PushLightUserData(ObjectTranslator.ObjectMark);
-            state.PushBoolean(true);
-            state.RawSet(meta);
-
-            state.PushCopy(meta);
-            translator.SetObjectMeta(type, state.Ref(LuaRegistry.Index), L);
-            state.SetTop(top - 4);
+            KeraLua.Lua s = LuaAPI.State(L);
+            int meta = s.GetTop() - 3;
+            Accessors(L, translator, meta, false);
+            translator.PushCSFunction(L, LuaReflection.Release);
+            s.SetField(meta, "__gc");
+            translator.PushCSFunction(L, LuaReflection.ToString);
+            s.SetField(meta, "__tostring");
+            s.PushLightUserData(ObjectTranslator.ObjectMark);
+            s.PushBoolean(true);
+            s.RawSet(meta);
+            s.SetTop(meta);
+            translator.SetRef(L, type, false);
         }
 
-        /// <summary>
-        /// Pushes the four tables of a class registration: the class table (-4, whose fields
-        /// RegisterObject and RegisterFunc fill), its metatable (-3, calling it runs creator),
-        /// static getters (-2) and static setters (-1).
-        /// </summary>
+        // Pushes the class table (-4), its metatable (-3, calling the class runs creator), static getters (-2) and setters (-1).
         public static void BeginClassRegister(Type type, IntPtr L, lua_CSFunction creator, int classFieldCount,
             int staticGetterCount, int staticSetterCount)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            state.CheckStack(12);
-            state.CreateTable(0, classFieldCount);
-            state.CreateTable(0, 4);
-            state.CreateTable(0, staticGetterCount);
-            state.CreateTable(0, staticSetterCount);
-            if (creator != null)
-            {
-                int meta = state.GetTop() - 2;
-                ObjectTranslatorPool.Instance.Find(L).PushCSFunction(L, creator);
-                SetField(state, meta, "__call");
-            }
+            BeginObjectRegister(type, L, null, 0, 0, 0, 0);
+            ObjectTranslatorPool.Instance.Find(L).PushCSFunction(L, creator);
+            LuaAPI.State(L).SetField(-4, "__call");
         }
 
-        /// <summary>
-        /// Sets t[name] = obj (as Push pushes it) for the table at index.
-        /// </summary>
         public static void RegisterObject(IntPtr L, ObjectTranslator translator, int index, string name, object obj)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            int table = state.AbsIndex(index);
-            LuaAPI.PushUtf8String(state, name);
             translator.Push(L, obj);
-            state.RawSet(table);
+            LuaAPI.State(L).SetField(index - 1, name);
         }
 
-        /// <summary>
-        /// Finishes a class registration: a missing key is looked up in the static getters, then
-        /// by reflection among the type's static members and nested types; a write goes to the
-        /// static setters, then to reflection. The class table becomes CS.&lt;full name&gt;. The
-        /// four tables are popped.
-        /// </summary>
+        // The class table becomes CS.<full name>.
         public static void EndClassRegister(Type type, IntPtr L, ObjectTranslator translator)
         {
-            KeraLua.Lua state = LuaAPI.State(L);
-            int top = state.GetTop();
-            int cls = top - 3;
-            int meta = top - 2;
-            int getters = top - 1;
-            int setters = top;
-
-            state.RawGetInteger(LuaRegistry.Index, translator.classIndexFactoryRef);
-            state.PushCopy(getters);
-            translator.PushCSFunction(L, LuaReflection.ClassIndex);
-            CallFactory(state, 2);
-            SetField(state, meta, "__index");
-
-            state.RawGetInteger(LuaRegistry.Index, translator.classNewIndexFactoryRef);
-            state.PushCopy(setters);
-            translator.PushCSFunction(L, LuaReflection.ClassNewIndex);
-            CallFactory(state, 2);
-            SetField(state, meta, "__newindex");
-
-            state.PushCopy(meta);
-            state.SetMetaTable(cls);
-
-            state.PushCopy(cls);
-            translator.SetClass(type, state.Ref(LuaRegistry.Index), L);
-            state.SetTop(top - 4);
+            KeraLua.Lua s = LuaAPI.State(L);
+            int cls = s.GetTop() - 3;
+            Accessors(L, translator, cls, true);
+            s.PushCopy(cls + 1);
+            s.SetMetaTable(cls);
+            s.SetTop(cls);
+            translator.SetRef(L, type, true);
         }
 
-        private static void SetField(KeraLua.Lua state, int table, string name)
+        // Sets __index and __newindex on the metatable from the four tables from first on (object or class layout).
+        private static void Accessors(IntPtr L, ObjectTranslator translator, int first, bool isStatic)
         {
-            LuaAPI.PushUtf8String(state, name);
-            state.Insert(-2);
-            state.RawSet(table);
-        }
-
-        private static void CallFactory(KeraLua.Lua state, int argCount)
-        {
-            if (state.PCall(argCount, 1, 0) != LuaStatus.OK)
-            {
-                string message = LuaAPI.ToUtf8String(state, -1);
-                state.Pop(1);
-                throw new LuaException(message);
-            }
+            KeraLua.Lua s = LuaAPI.State(L);
+            int meta = isStatic ? first + 1 : first;
+            LuaAPI.lua_getref(L, translator.indexRef);
+            s.PushCopy(isStatic ? first : first + 1);
+            s.PushCopy(first + 2);
+            translator.PushCSFunction(L, LuaReflection.Index);
+            s.PCall(3, 1, 0);
+            s.SetField(meta, "__index");
+            LuaAPI.lua_getref(L, translator.newIndexRef);
+            s.PushCopy(first + 3);
+            translator.PushCSFunction(L, LuaReflection.NewIndex);
+            s.PushBoolean(isStatic);
+            s.PCall(3, 1, 0);
+            s.SetField(meta, "__newindex");
         }
     }
 }
