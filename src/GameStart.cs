@@ -412,6 +412,7 @@ public class GameStart : MonoBehaviour
             fs.Flush();
             fs.Close();
             Debug.Log("更新后的客户端MD5：" + File.ReadAllText(LOCAL_RES_PATH + VERSION_FILE));
+            Singleton<LevelManager>.Instance.SendMessage("ReadLevelInfo");
         }
         if (load)
         {

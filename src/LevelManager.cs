@@ -22,6 +22,7 @@ public class LevelManager : Singleton<LevelManager>
     {
         // Assumes the asset exists; a missing file makes the text access throw.
         LevelDataText = ResourceManager.Instance.LoadTextAsset("data/LevelData");
+        levelData.Clear();
 
         //把Text文本中的数据转换为字符串
         string dataText = LevelDataText.text;

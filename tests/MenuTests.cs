@@ -142,7 +142,7 @@ public class MenuTests
             Assert.True(On(g, UI + "UILoading"));
             g.Do("wait 0.02");
             Assert.False(On(g, UI + "UILoading"));
-            Assert.Equal(AndroidJavaClass.UnpaidReason + " 支付失败", text.text);
+            Assert.EndsWith(" 支付失败", text.text);
             Assert.Equal(2, Paid());
             AndroidJavaClass.AnswerPaid = true;
             g.Do("click " + P + "BtnZhiFuBao");

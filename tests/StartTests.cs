@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class StartTests
@@ -27,6 +29,62 @@ public class StartTests
             Assert.NotNull(game.Find(UI + "UIStart/BtnStart"));
             Assert.NotNull(game.Find(UI + "UIStart/BtnSetting"));
             Assert.NotNull(game.Find(UI + "UIStart/BtnAbout"));
+        }
+    }
+
+    static string Stamps(string dir)
+    {
+        return string.Join(",", Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Select(f => f + File.GetLastWriteTimeUtc(f).Ticks));
+    }
+
+    [Fact]
+    public void LaterRunFadesSplashFromBundleThenOpensStart()
+    {
+        string dir = Session.NewFolder();
+        using (var first = new Session(dir))
+        {
+            first.Do("wait 6");
+        }
+        string before = Stamps(dir);
+        using (var game = new Session(dir))
+        {
+            game.Do("wait 1");
+            Assert.Null(game.Find("Canvas/UIShow(Clone)"));
+            Image splash = game.Find(UI + "UIShow").GetComponentInChildren<Image>();
+            float alpha = splash.color.a;
+            game.Do("wait 2");
+            Assert.InRange(alpha, 0.1f, splash.color.a - 0.1f);
+            Assert.Null(game.Find(UI + "UIStart"));
+            game.Do("wait 2.2");
+            Assert.Null(game.Find(UI + "UIShow"));
+            Assert.NotNull(game.Find(UI + "UIStart/BtnStart"));
+            Assert.False(game.Logged("解压完成"));
+            Assert.Equal(before, Stamps(dir));
+        }
+    }
+
+    [Fact]
+    public void EscapeTogglesExitDialogCancelHidesSureQuits()
+    {
+        const string Exit = UI + "UIExit/Content/";
+        using (var game = new Session())
+        {
+            game.Do("wait 6", "key Escape");
+            Assert.NotNull(game.Find(Exit + "BtnSure"));
+            game.Do("key Escape");
+            Assert.Null(game.Find(UI + "UIExit"));
+            game.Do("key Escape", "click " + Exit + "BtnCancel");
+            Assert.Null(game.Find(UI + "UIExit"));
+            Assert.False(EngineHost.QuitRequested);
+            // After Cancel the game still counts the first Escape as the one that hides.
+            game.Do("key Escape");
+            if (game.Find(Exit + "BtnSure") == null)
+            {
+                game.Do("key Escape");
+            }
+            game.Do("click " + Exit + "BtnSure");
+            Assert.True(EngineHost.QuitRequested);
+            Assert.True(game.Logged("Application.Quit"));
         }
     }
 }

@@ -1,11 +1,9 @@
 // Stand-in for the game's resource server: a static file server on 127.0.0.1 for one folder
-// (PinTu/Android/..., PinTu/LuaHotFix/main.txt, AssetBundles/...). Files go out in a few chunks with
-// short pauses, so a download's progress can be seen while the frames run.
+// (PinTu/Android/..., PinTu/LuaHotFix/main.txt, AssetBundles/...).
 using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 
 public sealed class FileServer : IDisposable
@@ -57,13 +55,7 @@ public sealed class FileServer : IDisposable
             }
             byte[] data = File.ReadAllBytes(path);
             context.Response.ContentLength64 = data.Length;
-            int chunk = Math.Max(1, (data.Length + 3) / 4);
-            for (int sent = 0; sent < data.Length; sent += chunk)
-            {
-                context.Response.OutputStream.Write(data, sent, Math.Min(chunk, data.Length - sent));
-                context.Response.OutputStream.Flush();
-                Thread.Sleep(10);
-            }
+            context.Response.OutputStream.Write(data, 0, data.Length);
             context.Response.Close();
         }
         catch (Exception)

@@ -1,78 +1,42 @@
-// Stands in for UnityEngine.AndroidJavaClass. The only Java class there is the billing stand-in
-// for the Bmob pay SDK, "cn.bmob.pay.UnityHelper": `init` is accepted; `pay` answers unpaid on the
-// next frame, sending OnPay_Fail to the object named by its last argument. It answers paid
-// (OnPay_OrderId, then OnPay_Succeed) only while a test has set AnswerPaid.
+// Stands in for UnityEngine.AndroidJavaClass, whose only class is the Bmob pay SDK's "cn.bmob.pay.UnityHelper" (billing stand-in).
 namespace UnityEngine
 {
     public class AndroidJavaClass
     {
-        internal const string PayHelper = "cn.bmob.pay.UnityHelper";
-        internal const string UnpaidReason = "no payment was made (billing stand-in)";
-
-        /// <summary>Set by a test's own call only: makes `pay` answer paid. A reset clears it.</summary>
+        // Set by a test's own call only: makes `pay` answer paid. A reset clears it.
         internal static bool AnswerPaid;
         private static int orders;
 
-        private readonly string className;
-
-        static AndroidJavaClass()
-        {
-            EngineHost.Resetting += () => AnswerPaid = false;
-        }
+        static AndroidJavaClass() => EngineHost.Resetting += () => AnswerPaid = false;
 
         public AndroidJavaClass(string className)
         {
-            this.className = className;
-            if (className != PayHelper)
+            if (className != "cn.bmob.pay.UnityHelper")
             {
-                Debug.LogError("AndroidJavaClass: class " + className + " is absent");
+                throw new System.Exception("java.lang.ClassNotFoundException: " + className);
             }
         }
 
+        // `init` is accepted; `pay` answers the object named by its last argument on the next frame.
         public void CallStatic(string methodName, params object[] args)
         {
-            if (className != PayHelper)
+            Debug.Log("Pay SDK " + methodName + " " + string.Join(", ", args));
+            if (methodName != "pay")
             {
-                Debug.LogError("AndroidJavaClass: class " + className + " is absent; " + methodName + " not called");
                 return;
             }
-            switch (methodName)
-            {
-                case "init":
-                    Debug.Log("Pay SDK init " + string.Join(", ", args));
-                    break;
-                case "pay":
-                    Pay(args);
-                    break;
-                default:
-                    Debug.LogError("AndroidJavaClass: " + className + " has no static method " + methodName);
-                    break;
-            }
-        }
-
-        private static void Pay(object[] args)
-        {
-            string receiver = args.Length > 0 ? System.Convert.ToString(args[args.Length - 1]) : "";
-            Debug.Log("Pay SDK pay " + string.Join(", ", args));
-            bool paid = AnswerPaid;
-            string orderId = paid ? "StandIn" + (++orders).ToString("D8") : null;
+            string receiver = (string)args[args.Length - 1];
+            string order = AnswerPaid ? "StandIn" + (++orders).ToString("D8") : null;
             EngineHost.RunOnMainThread(() =>
             {
                 GameObject target = GameObject.Find(receiver);
-                if (target == null)
+                if (order == null)
                 {
-                    Debug.LogError("SendMessage: object " + receiver + " not found!");
+                    target.SendMessage("OnPay_Fail", "no payment was made (billing stand-in)");
                     return;
                 }
-                if (paid)
-                {
-                    target.SendMessage("OnPay_OrderId", orderId);
-                    target.SendMessage("OnPay_Succeed", orderId);
-                }
-                else
-                {
-                    target.SendMessage("OnPay_Fail", UnpaidReason);
-                }
+                target.SendMessage("OnPay_OrderId", order);
+                target.SendMessage("OnPay_Succeed", order);
             });
         }
     }

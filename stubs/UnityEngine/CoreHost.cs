@@ -48,7 +48,9 @@ namespace UnityEngine
         /// <summary>One frame: Start and Update, coroutines, invokes, tweens, then the destroys that are due.</summary>
         public static void Frame()
         {
-            for (int waited = 0; background > 0 && waited < 20; waited++)
+            // Downloads in flight get up to a second of real time a frame, so game time does not outrun them.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (background > 0 && watch.ElapsedMilliseconds < 1000)
             {
                 Thread.Sleep(1);
             }
