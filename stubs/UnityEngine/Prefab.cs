@@ -1,4 +1,4 @@
-// Stands in for Unity's prefab assets: builds an asset hierarchy from the plain prefab text format (see the contract).
+// Stands in for Unity's prefab assets: builds an asset hierarchy from the plain prefab text format (README, Assets).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
