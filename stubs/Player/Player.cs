@@ -50,10 +50,17 @@ public sealed class Player : IDisposable
             string line;
             while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
             {
-                string output = player.Execute(line);
-                if (output.Length > 0)
+                try
                 {
-                    Console.Write(output);
+                    Console.Write(player.Execute(line));
+                }
+                catch (FormatException e)
+                {
+                    Console.WriteLine(e.Message);
+                }
+                catch (ArgumentException e)
+                {
+                    Console.WriteLine(e.Message);
                 }
             }
         }
