@@ -17,6 +17,7 @@ public sealed class Player : IDisposable
     public string AssetsDir;
     public string PersistentDir = "persistent";
     public string ServerDir;
+    public string ServerAssetsDir;
     public string Scene = "Game";
     public NetworkReachability Network = NetworkReachability.ReachableViaLocalAreaNetwork;
     public readonly List<string> Log = new List<string>();
@@ -38,6 +39,7 @@ public sealed class Player : IDisposable
             {
                 case "--persistent": player.PersistentDir = args[i + 1]; break;
                 case "--server": player.ServerDir = args[i + 1]; break;
+                case "--server-assets": player.ServerAssetsDir = args[i + 1]; break;
                 case "--scene": player.Scene = args[i + 1]; break;
                 case "--assets": player.AssetsDir = args[i + 1]; break;
                 case "--network": player.Network = (NetworkReachability)Enum.Parse(typeof(NetworkReachability), args[i + 1], true); break;
@@ -78,7 +80,7 @@ public sealed class Player : IDisposable
         if (serve == null)
         {
             serve = Path.Combine(buildDir, "server");
-            AppBuilder.BuildServer(AssetsDir, serve);
+            AppBuilder.BuildServer(ServerAssetsDir ?? AssetsDir, serve);
         }
         server = new FileServer(serve);
 
