@@ -12,18 +12,8 @@ public class UpdateTests
     /// <summary>A server built from a copy of assets/ whose LevelData makes level 1 3x2.</summary>
     static string ChangedServer()
     {
-        string root = AppContext.BaseDirectory, copy = Session.NewFolder(), server = Session.NewFolder();
-        while (!File.Exists(Path.Combine(root, "PinTu.slnx")))
-        {
-            root = Path.GetDirectoryName(root);
-        }
-        string assets = Path.Combine(root, "assets"), json = Path.Combine(copy, "data", "LevelData.json");
-        foreach (string file in Directory.GetFiles(assets, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(copy, Path.GetRelativePath(assets, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(file, to);
-        }
+        string copy = Session.NewFolder(), server = Session.NewFolder(), json = Path.Combine(copy, "data", "LevelData.json");
+        AppBuilder.Copy(Player.FindAssets(), copy);
         var info = JsonUtility.FromJson<LevelDataInfo>(File.ReadAllText(json));
         info.LevelData[0].RowNumber = 3;
         info.LevelData[0].TotalCount = 6;

@@ -14,7 +14,12 @@ public static class AppBuilder
     /// <summary>The app package (a folder with assets/ inside) built from the assets folder.</summary>
     public static void BuildApp(string assetsDir, string appDir)
     {
-        string streaming = Path.Combine(appDir, "assets");
+        WriteBundles(assetsDir, Path.Combine(appDir, "assets"));
+    }
+
+    /// <summary>Each bundle as name.unity3d and name.unity3d.gzip, with version.txt and version.txt.gzip, in one folder.</summary>
+    private static void WriteBundles(string assetsDir, string streaming)
+    {
         Directory.CreateDirectory(streaming);
         var version = new StringBuilder();
         foreach (string bundle in Bundles)
@@ -33,16 +38,7 @@ public static class AppBuilder
     /// beside the static files of assets/server.</summary>
     public static void BuildServer(string assetsDir, string serverDir)
     {
-        string app = Path.Combine(serverDir, "app");
-        BuildApp(assetsDir, app);
-        string android = Path.Combine(serverDir, "PinTu", "Android");
-        Directory.CreateDirectory(android);
-        foreach (string file in Directory.GetFiles(Path.Combine(app, "assets")).Where(f => f.EndsWith(".unity3d.gzip")))
-        {
-            File.Copy(file, Path.Combine(android, Path.GetFileName(file)), true);
-        }
-        File.Copy(Path.Combine(app, "assets", "version.txt"), Path.Combine(android, "version.txt"), true);
-        Directory.Delete(app, true);
+        WriteBundles(assetsDir, Path.Combine(serverDir, "PinTu", "Android"));
         Copy(Path.Combine(assetsDir, "server"), serverDir);
         BuildAssetBundles(assetsDir, Path.Combine(serverDir, "AssetBundles"));
     }
@@ -89,7 +85,7 @@ public static class AppBuilder
         return stream.ToArray();
     }
 
-    private static void Copy(string from, string to)
+    public static void Copy(string from, string to)
     {
         if (!Directory.Exists(from))
         {

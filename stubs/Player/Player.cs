@@ -99,7 +99,7 @@ public sealed class Player : IDisposable
         EngineHost.Frame();
     }
 
-    private static string FindAssets()
+    public static string FindAssets()
     {
         foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {

@@ -91,13 +91,12 @@ namespace UnityEngine
             }
             copy.m_Name = source.m_Name + "(Clone)";
             copy.isAsset = false;
-            Vector3 world = source.transform.position;
             if (parent != null)
             {
                 copy.transform.SetParentRaw(parent);
                 if (worldPositionStays)
                 {
-                    copy.transform.position = world;
+                    copy.transform.position = source.transform.position;
                 }
             }
             else
