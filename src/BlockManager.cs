@@ -26,6 +26,8 @@ public class BlockManager : Singleton<BlockManager>
 
     private Dictionary<int, BlockScrollItem> BlockScrolliDic = new Dictionary<int, BlockScrollItem>();
     private List<BlockScrollItem> BlockScrollist = new List<BlockScrollItem>();
+    // 切图生成的子块贴图与精灵，不会被自动回收，Unspawn时销毁
+    private List<Sprite> BlockSpriteList = new List<Sprite>();
 
     private void Start()
     {
@@ -56,6 +58,13 @@ public class BlockManager : Singleton<BlockManager>
 
         BlockRuleList.Clear();
         BlockScrolliDic.Clear();
+
+        foreach (Sprite sprite in BlockSpriteList)
+        {
+            Destroy(sprite.texture);
+            Destroy(sprite);
+        }
+        BlockSpriteList.Clear();
     }
 
     /// <summary>
@@ -137,6 +146,7 @@ public class BlockManager : Singleton<BlockManager>
         }
 
         List<Sprite> spriteList = GetBlocksFromLevelData(data);
+        BlockSpriteList.AddRange(spriteList);
 
         //方块矩阵移动与交换
         if (data.State == BlockState.Rule)
@@ -255,7 +265,7 @@ public class BlockManager : Singleton<BlockManager>
             }
         }
 
-        scrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(WIDTH, HEIGHT * (originalCount - 1));
+        scrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(WIDTH, HEIGHT * (originalCount - 1) - 40);
 
         // Working from the end, each later item takes the slot of the one above it. This must
         // happen before Remove, while the indices still match the old layout.

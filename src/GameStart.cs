@@ -7,6 +7,7 @@ using System.Text;
 using XLua;
 using System.IO;
 using System;
+using System.Security.Cryptography;
 using YZL.Compress.Info;
 using YZL.Compress.GZip;
 
@@ -390,7 +391,15 @@ public class GameStart : MonoBehaviour
         {
             Debug.Log("资源下载更新中！" + downloadFileName);
             Debug.Log(w.bytesDownloaded);
-            ReplaceLocalRes(downloadFileName, w.bytes);
+            if (string.IsNullOrEmpty(w.error))
+            {
+                ReplaceLocalRes(downloadFileName, w.bytes);
+            }
+            else
+            {
+                //下载失败：不替换本地资源，也不记录新版本，下次启动重新下载
+                ServerResVersion.Remove(downloadFileName);
+            }
 
             DownLoadRes();
         }));
@@ -423,13 +432,23 @@ public class GameStart : MonoBehaviour
 
     private void ReplaceLocalRes(string fileName, byte[] data)
     {
-        string temp = LOCAL_RES_PATH + "temp/" + fileName + ".gzip";
-        string tempun = LOCAL_RES_PATH + fileName;
+        //文件名来自服务端版本清单，只取文件名，写入路径不出资源目录
+        string temp = LOCAL_RES_PATH + "temp/" + Path.GetFileName(fileName) + ".gzip";
+        string tempun = LOCAL_RES_PATH + Path.GetFileName(fileName);
         FileStream fs = new FileStream(temp, FileMode.Create);
         fs.Write(data, 0, data.Length);
         fs.Flush();
         fs.Close();
-        //解压文件
-        GZipFile.DeCompress(temp, tempun, null);
+        //解压文件，MD5与版本清单一致才替换本地资源，否则不记录新版本
+        GZipFile.DeCompress(temp, temp + ".un", null);
+        byte[] md5 = MD5.Create().ComputeHash(File.ReadAllBytes(temp + ".un"));
+        if (BitConverter.ToString(md5).Replace("-", "").ToLower() == ServerResVersion[fileName])
+        {
+            File.Copy(temp + ".un", tempun, true);
+        }
+        else
+        {
+            ServerResVersion.Remove(fileName);
+        }
     }
 }

@@ -18,8 +18,6 @@ public class LoadFromFileExample : MonoBehaviour {
         yield return request.Send();
 
         AssetBundle ab = (request.downloadHandler as DownloadHandlerAssetBundle).assetBundle;
-        GameObject wallPrefab = ab.LoadAsset<GameObject>("CubeWall");
-        Instantiate(wallPrefab);
         AssetBundle manifestAB = AssetBundle.LoadFromFile("AssetBundles/AssetBundles");
         AssetBundleManifest manifest=manifestAB.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
 
@@ -29,5 +27,8 @@ public class LoadFromFileExample : MonoBehaviour {
             print(str);
             AssetBundle ab1 = AssetBundle.LoadFromFile("AssetBundles/"+str);
         }
+        //依赖包加载完后再加载并实例化预制体
+        GameObject wallPrefab = ab.LoadAsset<GameObject>("CubeWall");
+        Instantiate(wallPrefab);
     }
 }

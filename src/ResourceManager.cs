@@ -44,8 +44,8 @@ public class ResourceManager : Singleton<ResourceManager> {
 
         AssetBundle asset = AssetBundle.LoadFromFile(Tools.GetIOPerststentUrl(pathArray[0] + ".unity3d"));
         GameObject obj = asset.LoadAsset<GameObject>(pathArray[1]);
-        Debug.Log(obj.name);
         asset.Unload(false);
+        Debug.Log(obj.name);
         return obj;
     }
     #endregion

@@ -94,14 +94,14 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         float mormal = scroll.horizontalNormalizedPosition;
         // A leftward swipe (endX < preX) moves forward and a rightward one moves back, within
         // 0..Count-1.
-        if (mormal > 1 / (3 * (pages.Count - Index)) && endX < preX)
+        if (mormal > 1f / (3 * (pages.Count - Index)) && endX < preX)
         {
             if (Index < pages.Count - 1)
             {
                 Index++;
             }
         }
-        if (mormal > 1 / (3 * (pages.Count - Index)) && endX > preX)
+        if (mormal > 1f / (3 * (pages.Count - Index)) && endX > preX)
         {
             if (Index > 0)
             {

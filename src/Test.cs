@@ -58,6 +58,11 @@ public class Test : MonoBehaviour {
         txt.text += "文件的路径：  " + path + "\n";
         WWW www = new WWW(path);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            Debug.LogError(www.error);
+            yield break;
+        }
         byte[] data = www.bytes;
         FileStream stream = new FileStream(Tools.GetIOPerststentUrl(name), FileMode.Create);
         stream.Write(data, 0, data.Length);

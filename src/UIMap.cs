@@ -90,7 +90,10 @@ public class UIMap : MonoBehaviour
         if (Singleton<GameManager>.Instance.CurrentLevelData.LevelID == 0)
         {
             GameObject tips = Singleton<UIManager>.Instance.LoadUI("UITip",out finish,out finish);
-            tips.AddComponent<UITip>();
+            if (!finish)
+            {
+                tips.AddComponent<UITip>();
+            }
         }
         Image img = transform.Find("ImgRefMap").GetComponent<Image>();
         img.gameObject.SetActive(true);

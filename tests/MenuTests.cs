@@ -97,7 +97,7 @@ public class MenuTests
             Assert.Equal("Lock", Sprite(g, L + "4"));
             Assert.Equal("Lock", Sprite(g, L + "59"));
             var scroll = g.Get<ScrollRect>(Se + "Scroll");
-            foreach (var (cmd, page) in new[] { ("click " + Se + "BtnRight", 1), ("click " + Se + "BtnLeft", 0),
+            foreach (var (cmd, page) in new[] { ("drag " + Se + "Scroll 590 360", 0), ("click " + Se + "BtnRight", 1), ("click " + Se + "BtnLeft", 0),
                 ("drag " + Se + "Scroll 440 360", 1), ("drag " + Se + "Scroll 840 360", 0) })
             {
                 g.Do(cmd, "wait 1");

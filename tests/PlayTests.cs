@@ -209,6 +209,9 @@ public class PlayTests
             string level = UI + "UISelect/Scroll/Viewport/Content/LevelShowPanel/Level_";
             Assert.Equal("Level", g.Get<Image>(level + 1).sprite.name);
             Assert.Equal("Lock", g.Get<Image>(level + 2).sprite.name);
+            Enter(g, "B");
+            Assert.Single(g.Find(UI + "UITip").GetComponents<UITip>());
+            Back(g);
             Enter(g, "B", 1);
             Solve(g);
             g.Do("wait 6");
@@ -224,7 +227,9 @@ public class PlayTests
             g.Do("click " + UI + "UIBack/BtnBack", "click " + UI + "UIWarming/Content/BtnCancel");
             Assert.Null(g.Find(UI + "UIWarming"));
             Assert.NotNull(g.Find(Blocks));
+            Sprite tile = Rule(g)[0].GetComponent<Image>().sprite;
             Back(g);
+            Assert.True(tile == null && tile.texture == null);
             Assert.Null(g.Find(UI + "UIWarming"));
             Assert.Null(g.Find(Map + "UIMap"));
             Assert.Null(g.Find(Blocks));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -65,6 +66,22 @@ public class UpdateTests
             PlayLevelOneInRuleMode(game);
             Assert.False(game.Logged("需要下载的资源"));
             Assert.Equal(6, game.Find("Canvas/_blocksPanel").transform.childCount);
+        }
+    }
+
+    [Fact]
+    public void FailedOrMismatchedDownloadKeepsTheLocalBundleAndItsVersion()
+    {
+        string server = ChangedServer(), android = server + "/PinTu/Android", dir = Session.NewFolder();
+        File.Delete(android + "/data.unity3d.gzip");
+        File.WriteAllText(android + "/version.txt", Regex.Replace(Version(android), "maps.unity3d,\\w+", "maps.unity3d,00"));
+        using (var game = new Session(dir, server: server))
+        {
+            game.Do("wait 6");
+            Assert.True(game.Logged("需要下载的资源：  maps.unity3d"));
+            Assert.NotNull(game.Find(UI + "UIStart/BtnStart"));
+            Assert.Equal(File.ReadAllBytes(game.Player.AppDir + "/assets/data.unity3d"), File.ReadAllBytes(dir + "/data.unity3d"));
+            Assert.DoesNotMatch("data|maps", Version(dir));
         }
     }
 
