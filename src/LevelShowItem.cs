@@ -14,13 +14,12 @@ public class LevelShowItem : MonoBehaviour, EventSystem.IPointerClickHandler
         imgLock = GetComponent<Image>();
     }
 
-    public bool IsLocked
+    public bool IsUnlocked
     {
         get
         {
-            // Despite its name, IsLocked returns true when the level's ID is at most the stored
-            // passed-level ID, meaning the level is available. Without a saved value, _data may be
-            // null.
+            // True when the level's ID is at most the stored passed-level ID, meaning the level is
+            // available. Without a saved value, _data may be null.
             PassLevelData _data = JsonUtility.FromJson<PassLevelData>(PlayerPrefs.GetString(";dsajfmknsadklfnnfksladnfleh,xcnljnasdlkjlf"));
             return data.LevelID <= _data.LevelId;
         }
@@ -38,8 +37,8 @@ public class LevelShowItem : MonoBehaviour, EventSystem.IPointerClickHandler
 
     public void OnPointerClick(EventSystem.PointerEventData eventData)
     {
-        Debug.Log("CLicked: " + data.LevelID + "  " + IsLocked);
-        if (IsLocked)
+        Debug.Log("CLicked: " + data.LevelID + "  " + IsUnlocked);
+        if (IsUnlocked)
         {
             Debug.Log("This level is UnLocked");
             if (CanPlay)
@@ -79,11 +78,10 @@ public class LevelShowItem : MonoBehaviour, EventSystem.IPointerClickHandler
         }
     }
 
-    public void ShowItem(bool isLocked)
+    public void ShowItem(bool isUnlocked)
     {
-        // The argument is read as IsLocked is, so false shows the lock sprite and true shows the
-        // level's icon.
-        if (!isLocked)
+        // False shows the lock sprite and true shows the level's icon.
+        if (!isUnlocked)
         {
             StartCoroutine(ResourceManager.Instance.LoadSprite("Icons/Lock", imgLock));
         }
