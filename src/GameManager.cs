@@ -110,7 +110,7 @@ public class GameManager : Singleton<GameManager> {
 	{
 		Singleton<Sound>.Instance.PlayEffect("Perfect");
 		GameObject effect = Singleton<ResourceManager>.Instance.LoadGameObject ("Effects/GameWinEffect");
-		GameObject _effect = GameObject.Instantiate (effect) as GameObject;
+		GameObject _effect = GameObject.Instantiate (effect);
 		_effect.transform.parent = GameObject.Find ("Canvas").transform.Find ("_UIParent");
 		_effect.transform.localPosition = Vector3.zero;
 		_effect.transform.localScale = Vector3.one;

@@ -60,7 +60,7 @@ public class UIMap : MonoBehaviour
         for (int i = 0; i < RowNumber + 1; i++)
         {
             Vector3 pos = new Vector3(StartPos.x + MapWidth / 2, StartPos.y - i * (MapHeight / RowNumber), 1);
-            GameObject temp = UnityEngine.Object.Instantiate(line) as GameObject;
+            GameObject temp = UnityEngine.Object.Instantiate(line);
             temp.name = "LineX" + i;
             temp.transform.SetParent(canvas);
             temp.transform.localPosition = pos;
@@ -70,8 +70,8 @@ public class UIMap : MonoBehaviour
         Debug.Log("DrawSplitLine    44444444444444444444");
         for (int i = 0; i < ColumnNumber + 1; i++)
         {
-            Vector3 pos = new Vector3(StartPos.x + i * ((float)MapWidth / ColumnNumber), StartPos.y - MapHeight / 2, 1);
-            GameObject temp = UnityEngine.Object.Instantiate(line) as GameObject;
+            Vector3 pos = new Vector3(StartPos.x + i * (MapWidth / ColumnNumber), StartPos.y - MapHeight / 2, 1);
+            GameObject temp = UnityEngine.Object.Instantiate(line);
             temp.name = "LineY" + i;
             temp.transform.SetParent(canvas);
             temp.transform.localPosition = pos;

@@ -57,7 +57,7 @@ public class UISelect : MonoBehaviour
         {
             for (int j = 0; j < Coll; j++)
             {
-                GameObject temp = (GameObject)Instantiate(item);
+                GameObject temp = Instantiate(item);
                 temp.name = "Level_" + (id++);
                 temp.transform.SetParent(LevelShowPanel);
                 temp.transform.localScale = Vector3.one;
@@ -71,7 +71,7 @@ public class UISelect : MonoBehaviour
         {
             for (int j = 0; j < Coll; j++)
             {
-                GameObject temp = (GameObject)Instantiate(item);
+                GameObject temp = Instantiate(item);
                 temp.name = "Level_" + (id++);
                 temp.transform.SetParent(LevelShowPanel);
                 temp.transform.localScale = Vector3.one;
