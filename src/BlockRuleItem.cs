@@ -81,11 +81,8 @@ public class BlockRuleItem : MonoBehaviour,EventSystem.IDragHandler,EventSystem.
         if ((int)disToChange <= (int)GetComponent<RectTransform>().sizeDelta.x || (int)disToChange <= (int)GetComponent<RectTransform>().sizeDelta.y)
         {
             // Exchanges the two resting positions, then tweens each tile to its new one.
-            Vector3 _t = _toChange.data.OldPosition;
-            Vector3 _f = data.OldPosition;
-            Vector3 p = _t;
-            _t = _f;
-            _f = p;
+            Vector3 _t = data.OldPosition;
+            Vector3 _f = _toChange.data.OldPosition;
             _toChange.data.OldPosition = _t;
             data.OldPosition = _f;
             _toChange.transform.DOLocalMove(_t, interval);

@@ -54,7 +54,6 @@ public class UIMap : MonoBehaviour
         parent.transform.SetAsFirstSibling();
         parent.transform.localScale = Vector3.one;
         parent.transform.localPosition = Vector3.zero;
-        Transform canvas = parent.transform;
         Debug.Log("DrawSplitLine    33333333333333");
         GameObject line = ResourceManager.Instance.LoadGameObject(LineImagePath);
         for (int i = 0; i < RowNumber + 1; i++)
@@ -62,7 +61,7 @@ public class UIMap : MonoBehaviour
             Vector3 pos = new Vector3(StartPos.x + MapWidth / 2, StartPos.y - i * (MapHeight / RowNumber), 1);
             GameObject temp = UnityEngine.Object.Instantiate(line);
             temp.name = "LineX" + i;
-            temp.transform.SetParent(canvas);
+            temp.transform.SetParent(parent.transform);
             temp.transform.localPosition = pos;
             temp.GetComponent<RectTransform>().sizeDelta = new Vector2(MapWidth, 2);
             temp.transform.localScale = Vector3.one;
@@ -73,7 +72,7 @@ public class UIMap : MonoBehaviour
             Vector3 pos = new Vector3(StartPos.x + i * (MapWidth / ColumnNumber), StartPos.y - MapHeight / 2, 1);
             GameObject temp = UnityEngine.Object.Instantiate(line);
             temp.name = "LineY" + i;
-            temp.transform.SetParent(canvas);
+            temp.transform.SetParent(parent.transform);
             temp.transform.localPosition = pos;
             temp.GetComponent<RectTransform>().sizeDelta = new Vector2(2, MapHeight);
             temp.transform.localScale = Vector3.one;
