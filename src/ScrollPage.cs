@@ -111,7 +111,7 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         targethorizontal = pages[Index];
     }
 
-    #region fuck
+    #region 翻页按钮
     public void OnBtnLeftCLick()
     {
         Singleton<Sound>.Instance.PlayEffect("SelectCorrect");
@@ -125,7 +125,7 @@ public class ScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler
         Index = 1;
         targethorizontal = pages[1];
     }
-    #endregion fuck
+    #endregion
 
     /// <summary>
     /// Normalized scroll positions: 0 is the left edge and 1 is the right. Each call appends, so
