@@ -63,8 +63,8 @@ public class GameStart : MonoBehaviour
         else
         {
             Init();
-            bool exists; bool isaddComponent;
-            GameObject UIshow = Singleton<UIManager>.Instance.LoadUI("UIShow", out exists, out isaddComponent);
+            bool exists; bool isActive;
+            GameObject UIshow = Singleton<UIManager>.Instance.LoadUI("UIShow", out exists, out isActive);
             Image showImg = UIshow.GetComponentInChildren<Image>();
             showImg.DOFade(1f, 5f).OnComplete(() =>
             {
@@ -94,13 +94,13 @@ public class GameStart : MonoBehaviour
 
     void Update()
     {
-        bool exists, isaddComponent; GameObject uiExit;
+        bool exists, isActive; GameObject uiExit;
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             ClickTime++;
             if (ClickTime == 1)
             {
-                uiExit = Singleton<UIManager>.Instance.LoadUI("UIExit", out exists, out isaddComponent);
+                uiExit = Singleton<UIManager>.Instance.LoadUI("UIExit", out exists, out isActive);
                 Debug.Log(uiExit.name);
                 if (!exists)
                 {
@@ -150,8 +150,8 @@ public class GameStart : MonoBehaviour
     /// </summary>
     private void InitScene()//播放完动画切换到下个场景
     {
-        bool exists; bool isaddComponent;
-        GameObject UIshow = Singleton<UIManager>.Instance.LoadUI("UIShow", out exists, out isaddComponent);
+        bool exists; bool isActive;
+        GameObject UIshow = Singleton<UIManager>.Instance.LoadUI("UIShow", out exists, out isActive);
 
         Image img = UIshow.GetComponentInChildren<Image>();
         img.DOFade(1f, 5f).OnComplete(() =>
@@ -344,8 +344,8 @@ public class GameStart : MonoBehaviour
 
         if (NeedUpdateLocalVersionFile)
         {
-            bool exists; bool isaddComponent;
-            GameObject UIDownload = Singleton<UIManager>.Instance.LoadUI("UIDownload", out exists, out isaddComponent);
+            bool exists; bool isActive;
+            GameObject UIDownload = Singleton<UIManager>.Instance.LoadUI("UIDownload", out exists, out isActive);
             load = UIDownload.AddComponent<UIDownload>();
             load.TxtTip = "正在下载更新...";
             DownLoadRes();
@@ -358,8 +358,8 @@ public class GameStart : MonoBehaviour
 
     private void InitUIStart()
     {
-        bool exists; bool isaddComponent;
-        GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out exists, out isaddComponent);
+        bool exists; bool isActive;
+        GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out exists, out isActive);
         if (!exists)
         {
             UIStart.AddComponent<UIStart>();

@@ -47,13 +47,13 @@ public class LevelShowItem : MonoBehaviour, EventSystem.IPointerClickHandler
                 Sound.Instance.PlayEffect("SelectCorrect");
                 GameManager.Instance.CurrentLevelData = data;
                 UIManager.Instance.UnLoadUI("UISelect");
-                bool _hasShow;
-                bool _hasLoaded;
-                GameObject _targetObj = UIManager.Instance.LoadUI("UIEnter", out _hasShow, out _hasLoaded);
+                bool _exists;
+                bool _isActive;
+                GameObject _targetObj = UIManager.Instance.LoadUI("UIEnter", out _exists, out _isActive);
 
                 // The UI script is attached only the first time the panel is shown, to avoid
                 // adding duplicate components.
-                if (!_hasShow)
+                if (!_exists)
                 {
                     _targetObj.AddComponent<UIEnter>();
                 }
@@ -61,10 +61,10 @@ public class LevelShowItem : MonoBehaviour, EventSystem.IPointerClickHandler
             else
             {
                 Debug.Log("This level Can Not Play");
-                bool _hasShow;
-                bool _hasLoaded;
-                GameObject _targetObj = UIManager.Instance.LoadUI("UIPay", out _hasShow, out _hasLoaded);
-                if (!_hasShow)
+                bool _exists;
+                bool _isActive;
+                GameObject _targetObj = UIManager.Instance.LoadUI("UIPay", out _exists, out _isActive);
+                if (!_exists)
                 {
                     _targetObj.AddComponent<UIPay>();
                 }

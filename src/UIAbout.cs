@@ -19,9 +19,9 @@ public class UIAbout : MonoBehaviour {
     {
         Singleton<Sound>.Instance.PlayEffect("SelectCorrect");
         Singleton<UIManager>.Instance.UnLoadUI("UIAbout");
-        bool exits;
+        bool exists;
         bool isActive;
-        GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out exits, out isActive);
+        GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out exists, out isActive);
     }
     /// <summary>
     /// 显示微信

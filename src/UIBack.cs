@@ -11,10 +11,10 @@ public class UIBack : MonoBehaviour {
     void Awake () {
         transform.Find("BtnBack").GetComponent<Button>().onClick.AddListener(() => {
             Singleton<Sound>.Instance.PlayEffect("SelectCorrect");
-            bool exits;
+            bool exists;
             bool isActive;
-            GameObject changeUI = Singleton<UIManager>.Instance.LoadUI("UIWarming", out exits, out isActive);
-            if (!exits)
+            GameObject changeUI = Singleton<UIManager>.Instance.LoadUI("UIWarming", out exists, out isActive);
+            if (!exists)
             {
                 changeUI.AddComponent<UIWarming>();
             }

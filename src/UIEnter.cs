@@ -33,9 +33,9 @@ public class UIEnter : MonoBehaviour {
     {
         Singleton<Sound>.Instance.PlayEffect("SelectCorrect");
         Singleton<UIManager>.Instance.UnLoadUI(this.gameObject.name);
-        bool exits;
+        bool exists;
         bool isActive;
-        GameObject UISelect = Singleton<UIManager>.Instance.LoadUI("UISelect", out exits, out isActive);
+        GameObject UISelect = Singleton<UIManager>.Instance.LoadUI("UISelect", out exists, out isActive);
     }
     /// <summary>
     /// 刷新Level

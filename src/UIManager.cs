@@ -40,10 +40,10 @@ public class UIManager : Singleton<UIManager> {
         // pooled object still has it, so adding it again would attach a second copy.
         Singleton<GameManager>.Instance.RegisterWinGameEvent(() =>
         {
-            bool exits;
+            bool exists;
             bool isActive;
-            GameObject winUI =  LoadUI("UINext", out exits, out isActive);
-            if (!exits)
+            GameObject winUI =  LoadUI("UINext", out exists, out isActive);
+            if (!exists)
             {
                 winUI.AddComponent<UINext>();
             }
@@ -63,13 +63,13 @@ public class UIManager : Singleton<UIManager> {
     /// <summary>
     /// 加载UI
     /// </summary>
-    public GameObject LoadUI(string name, out bool exits, out bool isActive)
+    public GameObject LoadUI(string name, out bool exists, out bool isActive)
     {
         _UIParent.transform.SetAsLastSibling();
-        exits = false;
+        exists = false;
         isActive = false;
         if (UIDic.ContainsKey(name)) {
-            exits = true;
+            exists = true;
             if (UIDic[name].activeInHierarchy) {
                 isActive = true;
                 Debug.Log("UI: " + name + "exits!");

@@ -20,10 +20,10 @@ public class UISelect : MonoBehaviour
         Singleton<GameManager>.Instance.RegisterRefreshSelectUIEvent(() =>
         {
             Singleton<UIManager>.Instance.UnLoadUI("UINext");
-            bool finish = false;
-            bool state = false;
-            GameObject go = Singleton<UIManager>.Instance.LoadUI("UISelect", out finish, out state);
-            if (!finish)
+            bool exists = false;
+            bool isActive = false;
+            GameObject go = Singleton<UIManager>.Instance.LoadUI("UISelect", out exists, out isActive);
+            if (!exists)
             {
                 Debug.LogError("UISelect not exits!!!");
                 return;
