@@ -8,19 +8,19 @@ public class UIEnter : MonoBehaviour {
 
     // Use this for initialization
     void Awake () {
-        transform.Find("BtnModelA").GetComponent<Button>().onClick.AddListener(OnBtnModelAClock);
-        transform.Find("BtnModelB").GetComponent<Button>().onClick.AddListener(OnBtnModelBClock);
+        transform.Find("BtnModelA").GetComponent<Button>().onClick.AddListener(OnBtnModelAClick);
+        transform.Find("BtnModelB").GetComponent<Button>().onClick.AddListener(OnBtnModelBClick);
         transform.Find("BtnExit").GetComponent<Button>().onClick.AddListener(OnBtnExitClick);
     }
 	
-	void OnBtnModelAClock () {
+	void OnBtnModelAClick () {
         Singleton<Sound>.Instance.PlayEffect("SelectCorrect");
         Singleton<GameManager>.Instance.CurrentLevelData.State = BlockState.Scroll;
         // Works because LoadUI names each instance after its pool key.
         Singleton<UIManager>.Instance.UnLoadUI(this.gameObject.name);
         Singleton<GameManager>.Instance.StartGameHandle();
     }
-    void OnBtnModelBClock() {
+    void OnBtnModelBClick() {
         Singleton<Sound>.Instance.PlayEffect("SelectCorrect");
         Singleton<GameManager>.Instance.CurrentLevelData.State = BlockState.Rule;
         Singleton<UIManager>.Instance.UnLoadUI(this.gameObject.name);
