@@ -25,7 +25,7 @@ public class LoadFromFileExample : MonoBehaviour {
         foreach (string str in strs)
         {
             print(str);
-            AssetBundle ab1 = AssetBundle.LoadFromFile("AssetBundles/"+str);
+            AssetBundle.LoadFromFile("AssetBundles/"+str);
         }
         //依赖包加载完后再加载并实例化预制体
         GameObject wallPrefab = ab.LoadAsset<GameObject>("CubeWall");

@@ -21,7 +21,7 @@ public class UIAbout : MonoBehaviour {
         Singleton<UIManager>.Instance.UnLoadUI("UIAbout");
         bool exists;
         bool isActive;
-        GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out exists, out isActive);
+        Singleton<UIManager>.Instance.LoadUI("UIStart", out exists, out isActive);
     }
     /// <summary>
     /// 显示微信

@@ -35,7 +35,7 @@ public class UIEnter : MonoBehaviour {
         Singleton<UIManager>.Instance.UnLoadUI(this.gameObject.name);
         bool exists;
         bool isActive;
-        GameObject UISelect = Singleton<UIManager>.Instance.LoadUI("UISelect", out exists, out isActive);
+        Singleton<UIManager>.Instance.LoadUI("UISelect", out exists, out isActive);
     }
     /// <summary>
     /// 刷新Level
