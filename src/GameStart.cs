@@ -158,8 +158,8 @@ public class GameStart : MonoBehaviour
         {
             Destroy(UIshow.gameObject);
             Singleton<Sound>.Instance.PlayBg("BGMusic");
-            bool startExists; bool startAdded;
-            GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out startExists, out startAdded);
+            bool startExists; bool startActive;
+            GameObject UIStart = Singleton<UIManager>.Instance.LoadUI("UIStart", out startExists, out startActive);
             if (!startExists)
             {
                 UIStart.AddComponent<UIStart>();
